@@ -1,0 +1,250 @@
+using UnityEngine;
+public class TattletailNeeds : MonoBehaviour
+{
+	private float currentHunger = 1f;
+	private float currentBattery = 1f;
+	private float currentDirtiness = 1f;
+	private float currentBoredom = 0.01f;
+	private float maxHunger = 1f;
+	private float maxBattery = 1f;
+	private float maxBoredom = 1f;
+	private float maxDirtiness = 1f;
+	private float hungerDecreasePerSecond;
+	private float batteryDecreasePerSecond;
+	private float boredomDecreasePerSecond;
+	private float dirtinessDecreasePerSecond;
+	private float hungerMaxTime = 60f;
+	private float boredomMaxTime = 30f;
+	private float batteryMaxTime = 125f;
+	private float dirtinessMaxTime = 80f;
+	private bool hungerLocked;
+	private bool batteryLocked;
+	private bool boredomLocked;
+	private bool dirtinessLocked;
+	private float lightsOnDecayMultiplier = 0.5f;
+	private void Awake()
+	{
+		// Each need drains from full to empty in its max time, for example hunger at 1 / 60 per
+		// second; lights on halve the rate, so it takes 120 seconds.
+		this.hungerDecreasePerSecond = this.maxHunger / this.hungerMaxTime;
+		this.batteryDecreasePerSecond = this.maxBattery / this.batteryMaxTime;
+		this.boredomDecreasePerSecond = this.maxBoredom / this.boredomMaxTime;
+		this.dirtinessDecreasePerSecond = this.maxDirtiness / this.dirtinessMaxTime;
+	}
+	private void Update()
+	{
+		this.UpdateStats();
+	}
+	public bool IsHungry()
+	{
+		return (double)this.currentHunger <= 0.0;
+	}
+	public float GetHunger()
+	{
+		return this.currentHunger;
+	}
+	public bool IsBatteryDead()
+	{
+		return (double)this.currentBattery <= 0.0;
+	}
+	public float GetBattery()
+	{
+		return this.currentBattery;
+	}
+	public bool IsDirty()
+	{
+		return (double)this.currentDirtiness <= 0.0;
+	}
+	public float GetDirtiness()
+	{
+		return this.currentDirtiness;
+	}
+	public void Feed(bool playSound = true)
+	{
+		// Cuts off the matching complaint so the laugh below can be heard; permission is handed
+		// back at once so later talk still works.
+		if (AudioController.IsPlaying("tt_eat"))
+		{
+			RM.tattletail.ShutUp();
+			RM.tattletail.GiveBackTalkingPermission();
+		}
+		// The laugh is a mustPlay request, so it is queued if the toy is busy; it only plays when
+		// the need was below half.
+		if (RM.lightsController.AreLightsOn() && playSound && (double)this.currentHunger < 0.5)
+		{
+			RM.tattletail.RequestTalk("tt_laugh", false, TattletailAnimator.Macro.Talk, null, true);
+		}
+		this.currentHunger = this.maxHunger;
+	}
+	public void Groom(bool playSound = true)
+	{
+		if (AudioController.IsPlaying("tt_wantsBrushing"))
+		{
+			RM.tattletail.ShutUp();
+			RM.tattletail.GiveBackTalkingPermission();
+		}
+		if (RM.lightsController.AreLightsOn() && playSound && (double)this.currentDirtiness < 0.5)
+		{
+			RM.tattletail.RequestTalk("tt_laugh", false, TattletailAnimator.Macro.Talk, null, true);
+		}
+		this.currentDirtiness = this.maxDirtiness;
+	}
+	public void Charge(bool playSound = true)
+	{
+		if (AudioController.IsPlaying("tt_low_battery"))
+		{
+			RM.tattletail.ShutUp();
+			RM.tattletail.GiveBackTalkingPermission();
+		}
+		if (RM.lightsController.AreLightsOn() && playSound && (double)this.currentBattery < 0.5)
+		{
+			RM.tattletail.RequestTalk("tt_laugh", false, TattletailAnimator.Macro.Talk, null, true);
+		}
+		this.currentBattery = this.maxBattery;
+	}
+	public void MaxAllStats()
+	{
+		this.Feed(false);
+		this.Groom(false);
+		this.Charge(false);
+	}
+	public void TankHunger()
+	{
+		this.currentHunger = 0f;
+	}
+	public void SetLowHunger()
+	{
+		this.currentHunger = 0.25f;
+	}
+	public void TankGrooming()
+	{
+		this.currentDirtiness = 0f;
+	}
+	public void SetLowGrooming()
+	{
+		this.currentDirtiness = 0.25f;
+	}
+	public void TankBattery()
+	{
+		this.currentBattery = 0f;
+	}
+	public void SetLowBattery()
+	{
+		// 0.16 is just above the 0.15 battery level where pitch starts to sink.
+		this.currentBattery = 0.16f;
+	}
+	public void LockAllNeeds()
+	{
+		this.LockHunger();
+		this.LockBoredom();
+		this.LockBattery();
+		this.LockDirtiness();
+	}
+	public void UnlockAllNeeds()
+	{
+		this.UnlockHunger();
+		this.UnlockBoredom();
+		this.UnlockBattery();
+		this.UnlockDirtiness();
+	}
+	public void LockHunger()
+	{
+		this.hungerLocked = true;
+	}
+	public void UnlockHunger()
+	{
+		this.hungerLocked = false;
+	}
+	public void LockBoredom()
+	{
+		this.boredomLocked = true;
+	}
+	public void LockBattery()
+	{
+		this.batteryLocked = true;
+	}
+	public void UnlockBattery()
+	{
+		this.batteryLocked = false;
+	}
+	public void UnlockBoredom()
+	{
+		this.boredomLocked = false;
+	}
+	public void LockDirtiness()
+	{
+		this.dirtinessLocked = true;
+	}
+	public void UnlockDirtiness()
+	{
+		this.dirtinessLocked = false;
+	}
+	public void OnQuestStarted()
+	{
+		this.LockBoredom();
+	}
+	public void OnQuestComplete()
+	{
+		this.currentBoredom = this.maxBoredom;
+		this.UnlockBoredom();
+	}
+	private void UpdateStats()
+	{
+		float num = 1f;
+		if (RM.lightsController.AreLightsOn())
+		{
+			num = this.lightsOnDecayMultiplier;
+		}
+		if (!this.hungerLocked && (double)this.currentHunger > 0.0)
+		{
+			this.currentHunger -= this.hungerDecreasePerSecond * num * Time.deltaTime;
+			if ((double)this.currentHunger <= 0.0)
+			{
+				this.currentHunger = 0f;
+				this.OnHungerMin();
+			}
+		}
+		// Boredom reaching zero pulls the next quest forward, and quests lock boredom until they
+		// complete, which refills it.
+		if (!this.boredomLocked && (double)this.currentBoredom > 0.0)
+		{
+			this.currentBoredom -= this.boredomDecreasePerSecond * num * Time.deltaTime;
+			if ((double)this.currentBoredom <= 0.0)
+			{
+				this.currentBoredom = 0f;
+				this.OnBoredomMin();
+			}
+		}
+		if (!this.dirtinessLocked && (double)this.currentDirtiness > 0.0)
+		{
+			this.currentDirtiness -= this.dirtinessDecreasePerSecond * num * Time.deltaTime;
+			if ((double)this.currentDirtiness <= 0.0)
+			{
+				this.currentDirtiness = 0f;
+				this.OnDirtinessMin();
+			}
+		}
+		if (!this.batteryLocked && (double)this.currentBattery > 0.0)
+		{
+			this.currentBattery -= this.batteryDecreasePerSecond * num * Time.deltaTime;
+			if ((double)this.currentBattery <= 0.0)
+			{
+				this.currentBattery = 0f;
+				this.OnBatteryMin();
+			}
+		}
+	}
+	private void OnHungerMin()
+	{
+	}
+	private void OnBoredomMin()
+	{
+		RM.questOrder.ActivateNextQuest(false);
+	}
+	private void OnDirtinessMin()
+	{
+	}
+	private void OnBatteryMin()
+	{
+	}
+}
