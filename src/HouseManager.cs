@@ -20,3 +20,44 @@ public struct LightData
     public HouseManager.LightType lightType;
     public bool on;
 }
+
+/// <summary>
+/// Switches the house's lights and doors by their type.
+/// </summary>
+public class HouseManager : UnityEngine.MonoBehaviour
+{
+    public enum LightType
+    {
+        Pentagram,
+        BasementMainRoom,
+        BasementHallwayToMainRoom,
+        BasementSteps,
+        KidBedroom,
+        Foyer,
+        ChristmasTree
+    }
+
+    public enum DoorType
+    {
+        BasementSteps,
+        ParentsRoom
+    }
+
+    public void SetLight(LightType lightType, bool on)
+    {
+        foreach (HouseLight houseLight in Object.FindObjectsOfType<HouseLight>())
+        {
+            if (houseLight.lightType == lightType)
+                houseLight.GetLight().enabled = on;
+        }
+    }
+
+    public void SetDoor(DoorType doorType, bool open)
+    {
+        foreach (HouseDoor door in Object.FindObjectsOfType<HouseDoor>())
+        {
+            if (door.doorType == doorType)
+                door.SetDoor(open);
+        }
+    }
+}

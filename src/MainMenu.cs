@@ -136,9 +136,8 @@ public class MainMenu : MonoBehaviour
 
     public void OnPressButtonNewGame()
     {
-        // The first level's enum value comes from the hash of its name, so LevelEnum values must
-        // match these hashes.
-        GameManager.PlayLevel((LevelEnum)Utils.GetLevelFlow().levels[0].name.GetHashCode());
+        // The first level's name is the name of its LevelEnum member.
+        GameManager.PlayLevel((LevelEnum)System.Enum.Parse(typeof(LevelEnum), Utils.GetLevelFlow().levels[0].name));
     }
 
     public void OnPressButtonOptions()

@@ -9,5 +9,6 @@ public enum MamaState
     INACTIVE,
     PATROL,
     TRAVEL,
-    ATTACK
+    ATTACK,
+    BEHIND_DOOR
 }

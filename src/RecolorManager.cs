@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Tattletail;
 using UnityEngine;
 
 [System.Serializable]
@@ -67,7 +66,7 @@ public class RecolorManager : MonoBehaviour
     /// Throws if newType has no entries. Name matches take precedence over material matches.
     /// </summary>
     public void RecolorObject(GameObject obj, RecolorType newType) {
-        if(newType == RecolorType.stored) {
+        if(newType == RecolorType.STORED_COLOR) {
             newType = storedColor;
         }
         Renderer[] rends = obj.GetComponentsInChildren<Renderer>();

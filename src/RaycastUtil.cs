@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class RaycastUtil
+{
+    public static readonly int ignoreRaycastLayer = LayerMask.NameToLayer("Ignore Raycast");
+}
