@@ -116,7 +116,6 @@ public class GameConsole : MonoBehaviour
 
     void Print(string text)
     {
-        Debug.Log(text);
         outputText.text = text;
     }
 

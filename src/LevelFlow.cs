@@ -23,26 +23,27 @@ public class LevelFlow
 
     public LevelFlow()
     {
-        AddLevel(LevelEnum._1_ANightToRemember, "A Night To Remember", "house", 60f);
-        AddLevel(LevelEnum._2_MinorMischief, "Minor Mischief", "house", 45f);
-        AddLevel(LevelEnum._3_MamasBoy, "Mama's Boy", "house", 40f);
-        AddLevel(LevelEnum._4_FunnyGames, "Funny Games", "house", 35f);
-        AddLevel(LevelEnum._5_VideoHorrorSystem, "Video Horror System", "commercial", 30f);
-        AddLevel(LevelEnum._6_TheParty, "The Party", "house", 30f);
-        AddLevel(LevelEnum._7_ThereSheIs, "There She Is", "house", 25f);
-        AddLevel(LevelEnum._8_Christmas, "Christmas", "house", 20f);
+        AddLevel(LevelEnum._1_ANightToRemember, "A Night To Remember", "house", false, 60f);
+        AddLevel(LevelEnum._2_MinorMischief, "Minor Mischief", "house", true, 45f);
+        AddLevel(LevelEnum._3_MamasBoy, "Mama's Boy", "house", true, 40f);
+        AddLevel(LevelEnum._4_FunnyGames, "Funny Games", "house", false, 35f);
+        AddLevel(LevelEnum._5_VideoHorrorSystem, "Video Horror System", "commercial", false, 30f);
+        AddLevel(LevelEnum._6_TheParty, "The Party", "house", false, 30f);
+        AddLevel(LevelEnum._7_ThereSheIs, "There She Is", "house", true, 25f);
+        AddLevel(LevelEnum._8_Christmas, "Christmas", "house", true, 20f);
     }
 
     /// <summary>
-    /// Later levels bring the first wave sooner; every wave after it comes sooner and stays longer
-    /// as the quests progress.
+    /// Levels whose quests bring the enemy themselves have no waves. Later levels bring the first
+    /// wave sooner; every wave after it comes sooner and stays longer as the quests progress.
     /// </summary>
-    void AddLevel(LevelEnum level, string levelName, string scene, float initialActivationMin)
+    void AddLevel(LevelEnum level, string levelName, string scene, bool spawnMama, float initialActivationMin)
     {
         LevelData data = new LevelData();
         data.name = level.ToString();
         data.levelName = levelName;
         data.scenes.Add(scene);
+        data.mamaSpawnerInfo.spawnMama = spawnMama;
         data.mamaSpawnerInfo.initialActivationMin = initialActivationMin;
         data.mamaSpawnerInfo.secondaryActivationMin = AnimationCurve.Linear(0f, 40f, 1f, 20f);
         data.mamaSpawnerInfo.deactivationMin = AnimationCurve.Linear(0f, 15f, 1f, 30f);

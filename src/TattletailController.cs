@@ -57,7 +57,7 @@ public class TattletailController : MonoBehaviour
 		this.needs.LockAllNeeds();
 		this.SetTattletail(false, false);
 		this.tattletail.SetLayer(LayerMask.NameToLayer("Carryable"), false);
-		this.animator = this.tattletail.GetComponentInChildren<TattletailAnimator>();
+		this.animator = this.tattletail.GetComponentInChildren<TattletailAnimator>(true);
 	}
 	public bool IsTalking()
 	{

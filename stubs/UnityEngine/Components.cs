@@ -231,15 +231,23 @@ namespace UnityEngine
         public float aspect = 16f / 9f;
         public float nearClipPlane = 0.3f;
 
+        static readonly List<Camera> live = new List<Camera>();
+
         /// <summary>The enabled camera tagged MainCamera.</summary>
         public static Camera main
         {
             get
             {
-                foreach (Camera c in FindObjectsOfType<Camera>())
-                    if (c.enabled && c.CompareTag("MainCamera")) return c;
+                foreach (Camera c in live)
+                    if (c.CompareTag("MainCamera")) return c;
                 return null;
             }
+        }
+
+        internal override void OnLive(bool on)
+        {
+            if (on) live.Add(this);
+            else live.Remove(this);
         }
 
         float TanHalf { get { return Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); } }

@@ -1,5 +1,6 @@
 // Small working replacement for the SuperTextMesh text-effect package, which no registry serves.
-// Nothing is drawn: Rebuild shows the current text and Unread hides it.
+// Nothing is drawn: Rebuild shows the current text, without its tags, and Unread hides it.
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public class SuperTextMesh : MonoBehaviour
@@ -16,7 +17,7 @@ public class SuperTextMesh : MonoBehaviour
 
     public void Rebuild()
     {
-        shownText = text;
+        shownText = Regex.Replace(text, "<[^>]*>", "");
     }
 
     public void Unread()
