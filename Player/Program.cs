@@ -27,12 +27,18 @@ static class Program
         "quit                    quit the game",
     };
 
-    static void Main()
+    /// <summary>Registers the scenes and prefabs and loads the first scene.</summary>
+    public static void Boot()
     {
         Scenes.RegisterAll();
         UnityEngine.SceneManagement.SceneManager.LoadScene("brightnessAdjust");
-        Console.WriteLine("Type 'help' for the commands.");
         Run(1f);
+    }
+
+    static void Main()
+    {
+        Console.WriteLine("Type 'help' for the commands.");
+        Boot();
         string line;
         while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -52,7 +58,7 @@ static class Program
 
     static float Number(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
 
-    static void Execute(string line)
+    public static void Execute(string line)
     {
         string[] parts = line.Split(' ', 2);
         string arg = parts.Length > 1 ? parts[1].Trim() : "";
@@ -124,7 +130,7 @@ static class Program
     }
 
     /// <summary>The texts now visible, with the hold bar's fill.</summary>
-    static List<string> ScreenTexts()
+    public static List<string> ScreenTexts()
     {
         var texts = new List<string>();
         foreach (Text t in Object.FindObjectsOfType<Text>())

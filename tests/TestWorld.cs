@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -7,10 +8,14 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from an empty world, fresh game statics and its own saved data.
+/// Each test starts from an empty world, fresh game statics and its own saved data, and drives the
+/// game through the Player's commands where it can.
 /// </summary>
 public abstract class TestWorld : IDisposable
 {
+    readonly TextWriter console = Console.Out;
+    protected readonly StringWriter output = new StringWriter();
+
     protected TestWorld()
     {
         string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -25,7 +30,9 @@ public abstract class TestWorld : IDisposable
         Steamworks.SteamUserStats.achievements.Clear();
         SteamManager.Initialized = true;
         Application.isEditor = false;
+        Time.timeScale = 1f;
         UnityEngine.Random.InitState(1);
+        Console.SetOut(output);
     }
 
     static void ResetStatics(Type t)
@@ -41,7 +48,11 @@ public abstract class TestWorld : IDisposable
     public void Dispose()
     {
         EngineLoop.Reset();
+        Console.SetOut(console);
     }
+
+    /// <summary>What the game and the Player printed so far.</summary>
+    protected string Output { get { return output.ToString(); } }
 
     protected static void Frames(int count)
     {
@@ -54,5 +65,33 @@ public abstract class TestWorld : IDisposable
         EngineLoop.Step(1f / 60f);
         Input.Hold(keyOrButton, false);
         EngineLoop.Step(1f / 60f);
+    }
+
+    /// <summary>Runs Player commands, one a line, as typed.</summary>
+    protected static void Do(params string[] lines)
+    {
+        foreach (string line in lines) Program.Execute(line);
+    }
+
+    protected static List<string> Screen() { return Program.ScreenTexts(); }
+
+    protected static bool OnScreen(string text) { return Screen().Exists(t => t.Contains(text)); }
+
+    /// <summary>Starts the Player at the brightness screen.</summary>
+    protected static void Boot() { Program.Boot(); }
+
+    /// <summary>Boots with the brightness already set, then plays the level from the menu.</summary>
+    protected static void PlayLevel(LevelEnum level)
+    {
+        PlayerPrefs.SetInt("brightnessAdjusted", 1);
+        Boot();
+        Do("wait 3");
+        GameManager.PlayLevel(level);
+        Do("wait 5");
+    }
+
+    protected static T Find<T>(string name) where T : Component
+    {
+        return GameObject.Find(name).GetComponent<T>();
     }
 }
