@@ -178,10 +178,10 @@ static class Scenes
         {
             j.holder = holder;
             j.animator = Add<Animator>(Obj("MamaJumpscare", holder.transform));
-            j.scareClip = new AnimationClip { name = "jumpscareMama", length = 1.5f };
+            j.scareClip = new AnimationClip { name = "jumpscareMama", length = 2.5f };
             j.source = Add<AudioSource>(root, s =>
             {
-                s.clip = Clip("jumpscare", 1.5f);
+                s.clip = Clip("jumpscare", 2.5f);
                 s.playOnAwake = false;
             });
         });

@@ -39,6 +39,9 @@ public class SceneLoader : MonoBehaviour
         if(_loadRoutine == null)
         {
             _loadRoutine = StartCoroutine(LoadRoutine(scenes, onComplete));
+            // A load refused before its first yield (an unknown scene) has already ended.
+            if (!_isLoading)
+                _loadRoutine = null;
         }
         else
         {
@@ -69,6 +72,10 @@ public class SceneLoader : MonoBehaviour
 
             if (operation == null)
             {
+                // The refused load ends here: the loading screen hides and sound comes back.
+                graphicsHolder.SetActive(false);
+                AudioController.MuteSound(false);
+                _isLoading = false;
                 StopCoroutine(_loadRoutine);
                 _loadRoutine = null;
                 yield break;
