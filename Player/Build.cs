@@ -78,7 +78,24 @@ static class Build
         GameObject model = Obj("Model", parent);
         return Add<TattletailAnimator>(model, a =>
         {
-            a.flesh = Add<SkinnedMeshRenderer>(Obj("Flesh", model.transform), r => r.sharedMaterial = new Material("TattletailFur"));
+            a.flesh = Add<SkinnedMeshRenderer>(Obj("Flesh", model.transform), r =>
+            {
+                r.sharedMaterial = new Material("TattletailFur");
+                r.sharedMesh = new Mesh { name = "TattletailBody" };
+            });
+            Add<FurShaderControllerV1>(a.flesh.gameObject, f =>
+            {
+                f.SkinnedMesh = true;
+                f.Layers = 8;
+                f.Length = 0.02f;
+                f.CutOff = 0.3f;
+                f.BaseTextureCutoff = 0.5f;
+                f.SelfShadow = 1f;
+                f.WindStrength = 0.1f;
+                f.WindPulse = 0.5f;
+                f.WindSpeed = 2f;
+                f.GravityStrength = -0.2f;
+            });
             a.earLeft = Obj("EarLeft", model.transform).transform;
             a.earRight = Obj("EarRight", model.transform).transform;
             a.eyeLeft = Obj("EyeLeft", model.transform).transform;

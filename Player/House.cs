@@ -275,7 +275,7 @@ static class House
         GameObject junk = Obj("BasementJunk", root, 11f, -2.5f, 3f);
         GameObject lamp = Obj("StairsLamp", root, 8f, -1f, 2f);
         lamp.SetActive(false);
-        Trigger stairs = Volume("BasementStairsTrigger", root, new Vector3(8f, -1f, 3f), new Vector3(3f, 4f, 2f));
+        Trigger stairs = Volume("BasementStairsTrigger", root, new Vector3(8f, -1.75f, 5f), new Vector3(3f, 2.5f, 12f));
         stairs.conditions.requireTattletail = true;
         stairs.destroyOnTrigger = true;
         stairs.toggleActions.Add(new TriggerActionToggleObject { objectToToggle = lamp, enabled = true });
@@ -324,7 +324,7 @@ static class House
         GameObject vhs = Obj("VHSTape", room, 10f, -2.5f, 9f);
         Add<Animator>(vhs).enabled = false;
         Add<LoopVHSSound>(vhs);
-        StandaloneSound whispers = Add<StandaloneSound>(Obj("SeanceWhispers", room, 10f, -2f, 9f), s =>
+        StandaloneSound whispers = Add<StandaloneSound>(Obj("SeanceWhispers", hiddenSet.transform, 10f, -2f, 9f), s =>
         {
             s.soundName = "mama_bark";
             s.infinite = true;

@@ -204,8 +204,8 @@ public class FlashlightController : MonoBehaviour
                 if (!freezeCharge)
                 {
                     _lightTimer += chargePerShake;
-                    // Clamped only at the top here; the per-frame drain can still take the timer
-                    // below zero.
+                    // The per-frame drain stops at zero, so a shake from empty gives a full
+                    // chargePerShake.
                     _lightTimer = Mathf.Clamp(_lightTimer, 0f, maxChargeTime);
                 }
 
@@ -224,14 +224,14 @@ public class FlashlightController : MonoBehaviour
             }
         }
 
-        // Charge fraction, 1 when full; with a negative timer the curves are evaluated below zero.
+        // Charge fraction, 1 when full and 0 when empty.
         float p = _lightTimer / maxChargeTime;
 
         spotlight.intensity = lightIntensityCurve.Evaluate(p) * maxSpotlightIntensity;
         spotlight.spotAngle = Mathf.Lerp(spotlightAngleRange.x, spotlightAngleRange.y, lightAngleCurve.Evaluate(p));
         spotlight.range = Mathf.Lerp(spotlightRangeRange.x, spotlightRangeRange.y, lightAngleCurve.Evaluate(p));
         // Drains after the light is set, so the visuals lag the timer by one frame.
-        _lightTimer -= 1f * Time.deltaTime;
+        _lightTimer = Mathf.Max(_lightTimer - 1f * Time.deltaTime, 0f);
 
         _buzzSource.volume = lightIntensityCurve.Evaluate(p) * 0.8f;
         _buzzSource.pitch = Mathf.Lerp(0.5f, 1f, lightIntensityCurve.Evaluate(p));

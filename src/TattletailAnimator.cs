@@ -66,8 +66,9 @@ public class TattletailAnimator : MonoBehaviour
             StopCoroutine(macroRoutine);
             if (currentCallback != null)
             {
-                currentCallback();
+                MacroFinishedCallback interruptedCallback = currentCallback;
                 currentCallback = null;
+                interruptedCallback();
             }
         }
 
@@ -230,12 +231,12 @@ public class TattletailAnimator : MonoBehaviour
                 looks--;
             }
         }
-        // currentCallback is cleared after firing so a later PlayMacro does not fire it a second
-        // time.
+        // currentCallback is cleared before firing so a PlayMacro from the callback, or a later
+        // one, does not fire it a second time.
         if (callback != null)
         {
-            callback();
             currentCallback = null;
+            callback();
         }
         yield return 0;
     }

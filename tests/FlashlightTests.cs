@@ -3,53 +3,97 @@ using Xunit;
 
 public class FlashlightTests : TestWorld
 {
-    static AudioClip Clip(string name) { return AudioClip.Create(name, 44100, 1, 44100, false); }
+    static void Carry(LevelEnum level)
+    {
+        PlayLevel(level);
+        Do("walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact");
+    }
+
+    /// <summary>The charge in seconds, as the spotlight shows it (a frame behind the timer).</summary>
+    static float Charge()
+    {
+        return RM.flashlight.spotlight.intensity / RM.flashlight.maxSpotlightIntensity * RM.flashlight.maxChargeTime;
+    }
+
+    static void MaxLight()
+    {
+        Do("press BackQuote+Equals", "press Tab", "type maxlight", "press Escape");
+    }
 
     [Fact]
-    public void CarriedFlashlightDrainsAndAShakeRechargesAndMakesANoise()
+    public void CarriedFlashlightRisesIntoTheHandDrainsAndAShakeRechargesWithANoise()
     {
-        var audio = new GameObject("Audio").AddComponent<AudioController>();
-        foreach (string n in new[] { "flashlight_die", "flashlight_danger", "mama_idle", "mama_idle_alert" })
-            audio.items.Add(new AudioItem { Name = n, clip = Clip(n) });
+        Carry(LevelEnum._1_ANightToRemember);
+        Transform carried = RM.flashlight.flashlight.transform, hand = RM.flashlight.flashlightTemplate;
+        Assert.True(carried.position.y < hand.position.y - 0.3f);
+        Do("wait 1");
+        Assert.True(Vector3.Distance(carried.position, hand.position) < 0.01f);
 
-        var hudObject = new GameObject("HUD");
-        hudObject.SetActive(false);
-        HUD hud = hudObject.AddComponent<HUD>();
-        hud.questText = hudObject.AddComponent<SuperTextMesh>();
-        hud.hintText = hudObject.AddComponent<SuperTextMesh>();
-        hud.tattletailStatsHolder = new GameObject("Stats");
-        hud.tattletailStatsText = hud.tattletailStatsHolder.AddComponent<UnityEngine.UI.Text>();
-        hud.holdBar = hudObject.AddComponent<UnityEngine.UI.Image>();
-        hud.noiseIndicator = hudObject.AddComponent<CanvasGroup>();
-        hudObject.SetActive(true);
+        RM.tattletail.ShutUp();
+        MaxLight();
+        Do("wait 10");
+        Assert.InRange(Charge(), 19.9f, 20.1f);
+        Assert.Equal(0f, RM.hud.noiseIndicator.alpha);
+        Do("press ShakeFlashlight");
+        Assert.InRange(Charge(), 24.85f, 25.05f);
+        Assert.True(RM.hud.noiseIndicator.alpha > 0.4f);
 
-        RM.mamaManager = new GameObject("Mama").AddComponent<MamaManager>();
-        var player = new GameObject("Player");
-        player.SetActive(false);
-        var cam = new GameObject("Camera");
-        cam.transform.SetParent(player.transform);
-        player.AddComponent<FirstPersonController>().cameraTransform = cam.transform;
-        FlashlightController flashlight = player.AddComponent<FlashlightController>();
-        flashlight.flashlight = new GameObject("Flashlight");
-        flashlight.flashlightTemplate = new GameObject("Hand").transform;
-        flashlight.flashlightShakeTemplate = new GameObject("ShakeHand").transform;
-        flashlight.spotlight = flashlight.flashlight.AddComponent<Light>();
-        flashlight.lightIntensityCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        flashlight.maxSpotlightIntensity = 1f;
-        flashlight.positionSpring = new TorvaBexSpringVector3();
-        player.SetActive(true);
-        player.transform.position = new Vector3(2f, 0f, 3f);
+        RM.mamaManager.InitializeNewMama();
+        RM.mamaManager.ActivateMama();
+        Transform node = Object.FindObjectOfType<Mama>().currentPatrolNode.transform;
+        Do("wait 1", "press ShakeFlashlight");
+        Assert.False(RM.mamaManager.IsOnAlert());
+        RM.fpsController.TeleportPlayer(node.position + Vector3.right * 4f, Vector3.zero);
+        Do("wait 1", "press ShakeFlashlight");
+        Assert.True(RM.mamaManager.IsOnAlert());
+    }
 
-        Frames(1);
-        flashlight.SetFlashlight(true);
-        flashlight.MaxLight();
-        EngineLoop.Run(10f);
-        // The spotlight shows the charge left, a frame behind the timer.
-        Assert.InRange(flashlight.spotlight.intensity * 30f, 19.9f, 20.1f);
-        Assert.Equal(0f, hud.noiseIndicator.alpha);
+    [Fact]
+    public void ChargeStopsAtEmptyAndFullShapesTheSpotlightAndCanBeFrozenFlickeredAndKilled()
+    {
+        Carry(LevelEnum._1_ANightToRemember);
+        FlashlightController flashlight = RM.flashlight;
+        MaxLight();
+        Do("press ShakeFlashlight");
+        Assert.InRange(Charge(), 29.9f, 30f);
+        Assert.Equal(75f, flashlight.spotlight.spotAngle, 0);
+        Assert.Equal(22f, flashlight.spotlight.range, 0);
+        Do("wait 31");
+        Assert.False(flashlight.IsGlowing());
+        Assert.Equal(30f, flashlight.spotlight.spotAngle);
+        Assert.Equal(10f, flashlight.spotlight.range);
+        Do("press ShakeFlashlight");
+        Assert.InRange(Charge(), 4.95f, 5f);
 
-        Press("ShakeFlashlight");
-        Assert.InRange(flashlight.spotlight.intensity * 30f, 24.9f, 25.1f);
-        Assert.True(hud.noiseIndicator.alpha > 0f);
+        flashlight.FreezeCharge();
+        Do("press ShakeFlashlight");
+        Assert.InRange(Charge(), 4.9f, 4.95f);
+        flashlight.UnfreezeCharge();
+        Do("press ShakeFlashlight");
+        Assert.InRange(Charge(), 9.85f, 9.95f);
+
+        flashlight.RequestFlicker();
+        Assert.True(AudioController.IsPlaying("flashlight_danger"));
+        Do("wait 0.5");
+        Assert.False(AudioController.IsPlaying("flashlight_danger"));
+        Assert.InRange(Charge(), 7.8f, 7.95f);
+
+        flashlight.KillLight();
+        Do("wait 0.1");
+        Assert.True(AudioController.IsPlaying("flashlight_die"));
+        Assert.Equal(0f, Charge());
+    }
+
+    [Fact]
+    public void ComingFaceToFaceWithTheStatueKillsTheLightAndFreezesTheCharge()
+    {
+        Carry(LevelEnum._3_MamasBoy);
+        MaxLight();
+        Do("wait 3", "walkto MamaStatue");
+        Assert.True(AudioController.IsPlaying("flashlight_die"));
+        Assert.False(RM.flashlight.IsGlowing());
+        Do("press ShakeFlashlight", "wait 2");
+        Assert.False(RM.flashlight.IsGlowing());
+        Assert.True(OnScreen("Find the grinding noise"));
     }
 }
