@@ -211,13 +211,14 @@ static class House
         bed.quest = "Bedtime";
         bed.task = "Go to bed";
         bed.holdTime = 2f;
-        Quest<QuestInteractable>(bed.gameObject, QuestType.GO_TO_BED, "Bedroom");
+        // The last quests have no checkpoint: a restart runs them again from the one before.
+        Quest<QuestInteractable>(bed.gameObject, QuestType.GO_TO_BED);
 
         GameObject tv = Box("TV", root, new Vector3(-2f, 1f, 8f), new Vector3(1f, 0.7f, 0.3f));
         Interactable watch = Interactive(tv, "Watch");
         watch.quest = "Christmas morning";
         watch.task = "Watch the tape";
-        Quest<QuestFinalJumpscare>(tv, QuestType.BRING_VHS_TO_TV, "Hallway").scaryLight = Add<Light>(Obj("ScaryLight", tv.transform, 0f, 1f, 0f), l => l.enabled = false);
+        Quest<QuestFinalJumpscare>(tv, QuestType.BRING_VHS_TO_TV).scaryLight = Add<Light>(Obj("ScaryLight", tv.transform, 0f, 1f, 0f), l => l.enabled = false);
     }
 
     static void Scares()

@@ -22,6 +22,8 @@ static class Scenes
         EngineLoop.RegisterResource("Managers/AudioController", AudioControllerPrefab);
         EngineLoop.RegisterResource("Managers/ModelManager", ModelManagerPrefab);
         EngineLoop.RegisterResource("Props/Egg", EggPrefab);
+        foreach (string mat in new[] { "DebugVisibleMat", "DebugInvisibleMat", "DebugInterestingMat" })
+            EngineLoop.RegisterResource("DebugMaterials/" + mat, () => new Material(mat));
     }
 
     /// <summary>The scene's Setup; levels load the player, the jumpscare and the enemy manager.</summary>

@@ -98,15 +98,15 @@ public class Mama : MonoBehaviour
 	}
 
 	/// <summary>
-	/// She counts as on a visible node only when she has a node and is not behind a door or
-	/// travelling. All the player queries below return false otherwise.
+	/// She counts as on a visible node only when she has a node and is not inactive, behind a door
+	/// or travelling. All the player queries below return false otherwise.
 	/// </summary>
 	public bool IsMamaOnVisibleNode()
 	{
 		if (currentPatrolNode == null) return false;
 
 		var state = RM.mamaManager.GetCurrentState();
-		if (state == MamaState.BEHIND_DOOR || state == MamaState.TRAVEL)
+		if (state == MamaState.INACTIVE || state == MamaState.BEHIND_DOOR || state == MamaState.TRAVEL)
 			return false;
 
 		return true;

@@ -343,10 +343,12 @@ public class MamaManager : MonoBehaviour
                 Debug.LogError("No behavior set for MamaState: " + currentState);
                 break;
         }
-        // The timer keeps falling below zero, so StopAlert runs every frame once it expires.
-        currentAlertTimer -= Time.deltaTime;
-        if(currentAlertTimer <= 0.0f) {
-            StopAlert();
+        // The alert stops once, when its timer runs out, so quick mode set by other means lasts.
+        if(currentAlertTimer > 0.0f) {
+            currentAlertTimer -= Time.deltaTime;
+            if(currentAlertTimer <= 0.0f) {
+                StopAlert();
+            }
         }
     }
 

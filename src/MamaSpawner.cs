@@ -212,8 +212,7 @@ public class MamaSpawner : MonoBehaviour
 		currentActivationState = ActivationState.ACTIVATING;
 
 		AudioController.Play("mama_music");
-		// Fog fades out on activation as well as on deactivation.
-		StartCoroutine(EaseOutFogRoutine());
+		StartCoroutine(EaseInFogRoutine());
 		RM.tattletail.RequestTalk("tt_warning", true, TattletailAnimator.Macro.TalkScared);
 
 		RM.lightsController.RequestLightsOut(Activate);
