@@ -52,8 +52,9 @@ static class House
             new QuestInfo { questType = QuestType.BOX_TATTLETAIL, advanceUponCompletion = true },
             new QuestInfo { questType = QuestType.GRAB_FLASHLIGHT, advanceUponCompletion = true, activationDelay = 1f },
         };
+        // On Christmas the feeding does not advance: the pet's boredom brings the last quest.
         foreach (QuestType type in LevelQuests(GD.currentLevel))
-            order.Add(new QuestInfo { questType = type, advanceUponCompletion = true, activationDelay = 2f });
+            order.Add(new QuestInfo { questType = type, advanceUponCompletion = !(GD.currentLevel == LevelEnum._8_Christmas && type == QuestType.FEED_TATTLETAIL), activationDelay = 2f });
         Add<QuestOrder>(Obj("QuestOrder", root), q => q.questList = order);
     }
 
@@ -62,6 +63,11 @@ static class House
         return Object.Instantiate((GameObject)Resources.Load(path), root);
     }
 
+    /// <summary>
+    /// A quest's checkpoint is where a restart after a death resumes, with that quest and the ones
+    /// before it auto-completed; so a level's last quest (nothing would be left to resume) and the
+    /// séance (no auto-completion) have none.
+    /// </summary>
     static T Quest<T>(GameObject go, QuestType type, string checkpoint = null) where T : QuestBase
     {
         T quest = Add<T>(go, q =>
@@ -119,7 +125,6 @@ static class House
         Spawn("Kitchen", 4f, 0f, 4f, 0f);
         Spawn("Hallway", 0f, 0f, 12f, 0f);
         Spawn("Basement", 9f, -3f, 2f, 0f);
-        Spawn("Seance", 10f, -3f, 5f, 0f);
         Spawn("Bedroom", -4f, 0f, 10f, 0f);
     }
 
@@ -211,13 +216,13 @@ static class House
         bed.quest = "Bedtime";
         bed.task = "Go to bed";
         bed.holdTime = 2f;
-        Quest<QuestInteractable>(bed.gameObject, QuestType.GO_TO_BED, "Bedroom");
+        Quest<QuestInteractable>(bed.gameObject, QuestType.GO_TO_BED);
 
         GameObject tv = Box("TV", root, new Vector3(-2f, 1f, 8f), new Vector3(1f, 0.7f, 0.3f));
         Interactable watch = Interactive(tv, "Watch");
         watch.quest = "Christmas morning";
         watch.task = "Watch the tape";
-        Quest<QuestFinalJumpscare>(tv, QuestType.BRING_VHS_TO_TV, "Hallway").scaryLight = Add<Light>(Obj("ScaryLight", tv.transform, 0f, 1f, 0f), l => l.enabled = false);
+        Quest<QuestFinalJumpscare>(tv, QuestType.BRING_VHS_TO_TV).scaryLight = Add<Light>(Obj("ScaryLight", tv.transform, 0f, 1f, 0f), l => l.enabled = false);
     }
 
     static void Scares()
@@ -277,9 +282,11 @@ static class House
         lamp.SetActive(false);
         Trigger stairs = Volume("BasementStairsTrigger", root, new Vector3(8f, -1f, 3f), new Vector3(3f, 4f, 2f));
         stairs.conditions.requireTattletail = true;
-        stairs.destroyOnTrigger = true;
+        // It switches itself off rather than being destroyed, as the checkpoint below still runs it.
         stairs.toggleActions.Add(new TriggerActionToggleObject { objectToToggle = lamp, enabled = true });
+        stairs.toggleActions.Add(new TriggerActionToggleObject { objectToToggle = stairs.gameObject, enabled = false });
         stairs.soundActions.Add(new TriggerActionPlaySound { soundName = "sting_scary" });
+        stairs.soundActions.Add(new TriggerActionPlaySound { soundName = "music_sting_alert", isMusic = true });
         stairs.actionActions.Add(new TriggerActionAction { actions = new InteractableActions { interactActions = new[] { Actions.ChargeTattletail } } });
         stairs.houseActions.Add(new TriggerActionHouseData
         {
@@ -291,6 +298,7 @@ static class House
 
         Trigger grinding = Volume("GrindingTrigger", root, new Vector3(10f, -2f, 6f), new Vector3(4f, 3f, 3f));
         Quest<QuestTrigger>(grinding.gameObject, QuestType.INVESTIGATE_GRINDING, "Basement").questName = "Find the grinding noise";
+        grinding.soundActions.Add(new TriggerActionPlaySound { soundName = "", stopMusic = true });
         grinding.houseActions.Add(new TriggerActionHouseData { lights = new[] { new LightData { lightType = HouseManager.LightType.BasementMainRoom, on = true } }, doors = new DoorData[0] });
         CheckpointObjectDeactivate checkpoint = Add<CheckpointObjectDeactivate>(grinding.gameObject);
         checkpoint.objs.Add(junk);
@@ -334,7 +342,7 @@ static class House
         GameObject presents = Obj("Presents", room, 10f, -2.8f, 9f);
         presents.SetActive(false);
 
-        Quest<QuestStartSeance>(Obj("SeanceStart", room), QuestType.START_SEANCE, "Seance", q =>
+        Quest<QuestStartSeance>(Obj("SeanceStart", room), QuestType.START_SEANCE, null, q =>
         {
             q.questName = "Start the seance";
             q.songName = "music_seance";
@@ -406,6 +414,7 @@ static class House
         Interactable found = Interactive(hidden, "Found you!", Actions.CompleteQuest);
         found.quest = "Find your friend";
         found.task = "Listen for the giggles";
+        Add<Trigger>(hidden).toggleActions.Add(new TriggerActionToggleObject { objectToToggle = hidden, enabled = true, toggleInteractibleState = true, newInteractableState = Interactable.State.Hidden });
         Quest<QuestSeek>(hidden, QuestType.SEEK_1);
     }
 

@@ -104,6 +104,9 @@ static class Program
         }
         foreach (string n in names) Input.Hold(n, true);
         Run(seconds);
+        // The hold bar shows only while held, so it is printed before letting go.
+        foreach (string text in ScreenTexts())
+            if (text.StartsWith("HoldBar ")) Console.WriteLine("[screen] " + text);
         foreach (string n in names) Input.Hold(n, false);
         Run(Frame);
     }
