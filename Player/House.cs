@@ -65,8 +65,9 @@ static class House
 
     /// <summary>
     /// A quest's checkpoint is where a restart after a death resumes, with that quest and the ones
-    /// before it auto-completed; so a level's last quest (nothing would be left to resume) and the
-    /// séance (no auto-completion) have none.
+    /// before it auto-completed; so a level's last quest (nothing would be left to resume), and the
+    /// quests without their own auto-completion (the sight quest, the séance) and those after them,
+    /// have none.
     /// </summary>
     static T Quest<T>(GameObject go, QuestType type, string checkpoint = null) where T : QuestBase
     {
@@ -124,7 +125,7 @@ static class House
         Spawn("Flashlight", -1.5f, 0f, 1.5f, 0f);
         Spawn("Kitchen", 4f, 0f, 4f, 0f);
         Spawn("Hallway", 0f, 0f, 12f, 0f);
-        Spawn("Basement", 9f, -3f, 2f, 0f);
+        Spawn("Charger", -4f, 0f, 4f, 0f);
         Spawn("Bedroom", -4f, 0f, 10f, 0f);
     }
 
@@ -199,7 +200,7 @@ static class House
             "Tattletail is hungry", "Feed him from the food bag", "Feed", Actions.FeedTattletail, Actions.CompleteQuest).conditions.requireTattletail = true;
         QuestItem("BrushKit", new Vector3(4.5f, 0.9f, 9f), QuestType.GROOM_TATTLETAIL, "Kitchen",
             "Tattletail is dirty", "Brush him", "Groom", Actions.GroomTattletail, Actions.CompleteQuest).conditions.requireTattletail = true;
-        QuestItem("Batteries", new Vector3(-4.5f, 0.9f, 6f), QuestType.CHARGE_TATTLETAIL, "Kitchen",
+        QuestItem("Batteries", new Vector3(-4.5f, 0.9f, 6f), QuestType.CHARGE_TATTLETAIL, "Charger",
             "Tattletail is tired", "Charge him", "Charge", Actions.ChargeTattletail, Actions.CompleteQuest).conditions.requireTattletail = true;
 
         void Station(string name, Vector3 position, string actionText, Actions action)
@@ -228,7 +229,7 @@ static class House
     static void Scares()
     {
         GameObject statue = Obj("MamaStatue", root, 0f, 0f, 20f);
-        Quest<QuestMamaLOS>(statue, QuestType.LOOK_AT_MAMA, "Hallway").questName = "Find out what is at the end of the hall";
+        Quest<QuestMamaLOS>(statue, QuestType.LOOK_AT_MAMA).questName = "Find out what is at the end of the hall";
         statue.GetComponent<QuestMamaLOS>().headTransform = Obj("mamaTop", statue.transform, 0f, 2.2f, 0f).transform;
         statue.GetComponent<QuestMamaLOS>().playIdleSound = "mama_idle";
 
@@ -297,7 +298,7 @@ static class House
         stairs.hintAction.hintText = "Stay close to the light";
 
         Trigger grinding = Volume("GrindingTrigger", root, new Vector3(10f, -2f, 6f), new Vector3(4f, 3f, 3f));
-        Quest<QuestTrigger>(grinding.gameObject, QuestType.INVESTIGATE_GRINDING, "Basement").questName = "Find the grinding noise";
+        Quest<QuestTrigger>(grinding.gameObject, QuestType.INVESTIGATE_GRINDING).questName = "Find the grinding noise";
         grinding.soundActions.Add(new TriggerActionPlaySound { soundName = "", stopMusic = true });
         grinding.houseActions.Add(new TriggerActionHouseData { lights = new[] { new LightData { lightType = HouseManager.LightType.BasementMainRoom, on = true } }, doors = new DoorData[0] });
         CheckpointObjectDeactivate checkpoint = Add<CheckpointObjectDeactivate>(grinding.gameObject);

@@ -30,14 +30,6 @@ public class QuestMamaLOS : QuestBase
     return questName;
   }
 
-  /// <summary>
-  /// Restoring a checkpoint skips the scare: the quest completes as if Mama had been seen.
-  /// </summary>
-  public override void AutoComplete()
-  {
-    RM.questOrder.CompleteCurrentQuest(gameObject);
-  }
-
   void Update()
   {
     if (GS.levelInitialized == true && gameObject.activeInHierarchy == true)

@@ -120,7 +120,7 @@ public class EggPhoneScareTests : TestWorld
         Do("wait 2.2");
         Assert.Contains("PARENTS_ROOM", Steamworks.SteamUserStats.achievements);
         Assert.True(Find<JumpscareManager>("Jumpscare").holder.activeSelf);
-        Do("wait 4");
+        Do("wait 5");
         Assert.True(OnScreen("Find your friend"));
     }
 

@@ -16,6 +16,7 @@ public abstract class EnemyWorld : TestWorld
     {
         PlayLevel(level);
         Do("walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact", "wait 3");
+        RM.tattletail.SetChatterState(TattletailChatterState.LOCKED);
         if (manual) Manager.MakeSpawnerManual();
     }
 

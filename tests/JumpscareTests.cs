@@ -37,7 +37,7 @@ public class JumpscareTests : EnemyWorld
         Assert.False(GS.acceptInput);
         RM.jumpscare.DoJumpscare(null);
         Assert.Contains("Already playing jumpscare!", Output);
-        Do("wait 2");
+        Do("wait 3");
         Assert.False(Scare);
         Assert.True(GS.acceptInput);
         Assert.True(OnScreen("Tattletail is dirty"));

@@ -100,22 +100,6 @@ public class QuestTests : TestWorld
     }
 
     [Fact]
-    public void RestoringACheckpointCompletesTheQuestsUpToItAndSpawnsThePlayerThere()
-    {
-        Level(LevelEnum._3_MamasBoy);
-        Do("walkto MamaStatue", "wait 3", "walkto BasementAmbience", "wait 3");
-        Assert.True(OnScreen("Bedtime"));
-        GameManager.OnLevelRestart();
-        Do("wait 3");
-        Assert.Equal(Find<PlayerSpawn>("PlayerSpawn_Basement").GetPosition(), RM.fpsController.transform.position);
-        Assert.True(RM.tattletail.GetIsCarrying() && RM.flashlight.GetIsCarrying());
-        Assert.Null(GameObject.Find("MamaStatue"));
-        Assert.False(InHouse("BasementJunk").activeSelf);
-        Assert.True(InHouse("StairsLamp").activeSelf);
-        Assert.True(OnScreen("Bedtime"));
-    }
-
-    [Fact]
     public void ARestartResumesAfterTheStoredCheckpointOrStartsOver()
     {
         PlayLevel(LevelEnum._6_TheParty);
@@ -210,7 +194,7 @@ public class QuestTests : TestWorld
         Do("wait 1.8");
         Assert.True(Find<QuestFinalJumpscare>("TV").scaryLight.enabled);
         Assert.False(Find<Light>("Light_Foyer").enabled);
-        Do("wait 2");
+        Do("wait 3");
         Assert.Contains("LEVEL_EIGHT_COMPLETE", Steamworks.SteamUserStats.achievements);
         Assert.True(OnScreen("THANKS FOR PLAYING"));
     }

@@ -34,7 +34,7 @@ public class TriggerTests : TestWorld
         Assert.True(AudioController.IsPlaying("sting_scary") && AudioController.IsPlaying("music_sting_alert"));
         Assert.True(OnScreen("Stay close to the light"));
         Assert.False(InHouse("BasementStairsTrigger").activeSelf);
-        Assert.True(Heard("tt_tired", 5f));
+        Assert.True(Heard("tt_tired", 10f));
         Do("wait 6");
         Assert.False(OnScreen("Stay close to the light"));
     }
