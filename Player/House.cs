@@ -163,6 +163,9 @@ static class House
 
     static void Rooms()
     {
+        // The ground floor hides the basement, but for the stairwell beside the basement door.
+        Box("GroundFloor", root, new Vector3(-0.75f, -0.35f, 9f), new Vector3(14.5f, 0.3f, 26f));
+        Box("GroundFloorEast", root, new Vector3(11.75f, -0.35f, 9f), new Vector3(4.5f, 0.3f, 26f));
         Box("HallEndWall", root, new Vector3(0f, 1.25f, 17f), new Vector3(4f, 2.5f, 0.2f));
         Box("KitchenWall", root, new Vector3(2.8f, 1.25f, 8f), new Vector3(0.2f, 2.5f, 3f));
         GameObject radio = Obj("Radio", root, -3f, 1f, 4f);

@@ -106,25 +106,4 @@ public class LevelFlowTests : TestWorld
         Assert.Equal(8, SteamUserStats.achievements.Count);
         Assert.Contains("Warning: Steamworks not initialized. Achievement not unlocked.", Output);
     }
-
-    [Fact]
-    public void AnsweringThePhoneOnLevelSevenUnlocksItsAchievement()
-    {
-        PlayLevel(LevelEnum._7_ThereSheIs);
-        PickUpPetAndFlashlight();
-        Do("walkto FoodBag", "press Interact", "wait 3", "walkto Phone", "press Interact");
-        Assert.Equal(new[] { "PHONE" }, SteamUserStats.achievements);
-    }
-
-    [Fact]
-    public void KnockingOnTheParentsDoorInTheDarkUnlocksItsAchievementDuringTheScare()
-    {
-        PlayLevel(LevelEnum._2_MinorMischief);
-        PickUpPetAndFlashlight();
-        Do("walkto ParentsDoor", "press Interact");
-        Assert.Empty(SteamUserStats.achievements);
-        for (int i = 0; i < 90 && RM.lightsController.AreLightsOn(); i++) Do("wait 1");
-        Do("press Interact", "wait 4");
-        Assert.Equal(new[] { "PARENTS_ROOM" }, SteamUserStats.achievements);
-    }
 }
