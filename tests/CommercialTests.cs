@@ -4,7 +4,7 @@ using Xunit;
 
 public class CommercialTests : TestWorld
 {
-    static void Console(params string[] lines)
+    static void OpenConsole(params string[] lines)
     {
         Do("press BackQuote+Equals", "press Tab");
         Do(lines);
@@ -31,7 +31,7 @@ public class CommercialTests : TestWorld
         Assert.False(OnScreen("Talks"));
         Do("wait 0.5");
         Assert.True(OnScreen("Order yours today"));
-        Console("type comm_text \"Buy one now\"", "press D", "wait 1.1");
+        OpenConsole("type comm_text \"Buy one now\"", "press D", "wait 1.1");
         Assert.True(OnScreen("Buy one now"));
         Do("press D", "wait 1.1");
         Assert.True(OnScreen("Your new best friend"));
@@ -90,12 +90,12 @@ public class CommercialTests : TestWorld
         PlayLevel(LevelEnum._5_VideoHorrorSystem);
         Do("press Escape", "wait 1");
         Assert.True(OnScreen("New Game"));
-        Console("type skipcommercial");
+        OpenConsole("type skipcommercial");
         Assert.True(OnScreen("Unknown command: skipcommercial"));
         Do("type comm_text x");
         Assert.True(OnScreen("Unknown command: comm_text"));
         Do("type scene commercial", "wait 4");
-        Console("type skipcommercial", "wait 5");
+        OpenConsole("type skipcommercial", "wait 5");
         Assert.Equal(new[] { "LEVEL_FIVE_COMPLETE" }, SteamUserStats.achievements);
         Assert.Equal(LevelEnum._6_TheParty, GD.currentLevel);
         Assert.True(OnScreen("Open your present"));

@@ -1,10 +1,11 @@
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
 public class EggPhoneScareTests : TestWorld
 {
-    static readonly string[] ToBedtime = { "walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact", "wait 3", "walkto FoodBag", "press Interact", "wait 3" };
+    static readonly string[] ToBedtime = PetAndLight.Concat(new[] { "wait 3", "walkto FoodBag", "press Interact", "wait 3" }).ToArray();
 
     /// <summary>How many times the sound starts in the given seconds.</summary>
     static int Plays(string sound, float seconds)
@@ -110,7 +111,8 @@ public class EggPhoneScareTests : TestWorld
         }
         Assert.InRange(knocks, 2, 99);
         Assert.Equal(Quaternion.identity, Find<HouseDoor>("ParentsDoor").transform.localRotation);
-        Do("walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact", "wait 3", "walkto ParentsDoor", "wait 8.5");
+        Do(PetAndLight);
+        Do("wait 3", "walkto ParentsDoor", "wait 8.5");
         Assert.False(RM.lightsController.AreLightsOn());
         Do("press Interact");
         Assert.NotEqual(Quaternion.identity, Find<HouseDoor>("ParentsDoor").transform.localRotation);

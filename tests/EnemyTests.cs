@@ -14,17 +14,10 @@ public abstract class EnemyWorld : TestWorld
     /// <summary>Plays a level and picks up the pet and the flashlight; manual keeps waves away.</summary>
     protected static void Start(LevelEnum level, bool manual = false)
     {
-        PlayLevel(level);
-        Do("walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact", "wait 3");
+        Carry(level);
+        Do("wait 3");
         RM.tattletail.SetChatterState(TattletailChatterState.LOCKED);
         if (manual) Manager.MakeSpawnerManual();
-    }
-
-    protected static void Console(params string[] commands)
-    {
-        Do("press BackQuote+Equals", "press Tab");
-        Do(commands.Select(c => "type " + c).ToArray());
-        Do("press Escape");
     }
 
     /// <summary>Steps frames until the condition holds; the seconds it took.</summary>

@@ -3,21 +3,10 @@ using Xunit;
 
 public class FlashlightTests : TestWorld
 {
-    static void Carry(LevelEnum level)
-    {
-        PlayLevel(level);
-        Do("walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact");
-    }
-
     /// <summary>The charge in seconds, as the spotlight shows it (a frame behind the timer).</summary>
     static float Charge()
     {
         return RM.flashlight.spotlight.intensity / RM.flashlight.maxSpotlightIntensity * RM.flashlight.maxChargeTime;
-    }
-
-    static void MaxLight()
-    {
-        Do("press BackQuote+Equals", "press Tab", "type maxlight", "press Escape");
     }
 
     [Fact]
@@ -30,7 +19,7 @@ public class FlashlightTests : TestWorld
         Assert.True(Vector3.Distance(carried.position, hand.position) < 0.01f);
 
         RM.tattletail.ShutUp();
-        MaxLight();
+        Console("maxlight");
         Do("wait 10");
         Assert.InRange(Charge(), 19.9f, 20.1f);
         Assert.Equal(0f, RM.hud.noiseIndicator.alpha);
@@ -53,7 +42,7 @@ public class FlashlightTests : TestWorld
     {
         Carry(LevelEnum._1_ANightToRemember);
         FlashlightController flashlight = RM.flashlight;
-        MaxLight();
+        Console("maxlight");
         Do("press ShakeFlashlight");
         Assert.InRange(Charge(), 29.9f, 30f);
         Assert.Equal(75f, flashlight.spotlight.spotAngle, 0);
@@ -88,7 +77,7 @@ public class FlashlightTests : TestWorld
     public void ComingFaceToFaceWithTheStatueKillsTheLightAndFreezesTheCharge()
     {
         Carry(LevelEnum._3_MamasBoy);
-        MaxLight();
+        Console("maxlight");
         Do("wait 3", "walkto MamaStatue");
         Assert.True(AudioController.IsPlaying("flashlight_die"));
         Assert.False(RM.flashlight.IsGlowing());

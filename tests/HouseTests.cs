@@ -4,12 +4,6 @@ using Xunit;
 
 public class HouseTests : TestWorld
 {
-    static void Carry(LevelEnum level = LevelEnum._1_ANightToRemember)
-    {
-        PlayLevel(level);
-        Do("walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact");
-    }
-
     /// <summary>Lets time pass and lists the sounds that played, in the order they started.</summary>
     static List<string> Played(float seconds, params string[] sounds)
     {

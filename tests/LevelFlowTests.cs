@@ -12,11 +12,6 @@ public class LevelFlowTests : TestWorld
         Do("wait 4");
     }
 
-    static void PickUpPetAndFlashlight()
-    {
-        Do("walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact", "wait 3");
-    }
-
     [Fact]
     public void LoaderReplacesThenAddsScenesAndShowsTheLoadingScreenForTheMinimumTime()
     {
@@ -48,7 +43,8 @@ public class LevelFlowTests : TestWorld
     public void FinishingALevelUnlocksItsAchievementStartsTheNextAndContinueResumesIt()
     {
         PlayLevel(LevelEnum._1_ANightToRemember);
-        PickUpPetAndFlashlight();
+        Do(PetAndLight);
+        Do("wait 3");
         Do("walkto FoodBag", "press Interact", "wait 3", "walkto Bed", "hold Interact 2.5", "wait 6");
         Assert.Equal(new[] { "LEVEL_ONE_COMPLETE" }, SteamUserStats.achievements);
         Assert.Equal(LevelEnum._2_MinorMischief, GD.currentLevel);

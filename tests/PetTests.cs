@@ -8,19 +8,6 @@ public class PetTests : TestWorld
 {
     static TattletailController Pet { get { return RM.tattletail; } }
 
-    static void Carry()
-    {
-        PlayLevel(LevelEnum._1_ANightToRemember);
-        Do("walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact");
-    }
-
-    static void Console(params string[] commands)
-    {
-        Do("press BackQuote+Equals", "press Tab");
-        foreach (string c in commands) Do("type " + c);
-        Do("press Escape");
-    }
-
     static void Near(float expected, float actual, float within = 0.005f)
     {
         Assert.InRange(actual, expected - within, expected + within);

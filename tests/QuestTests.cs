@@ -4,18 +4,12 @@ using Xunit;
 
 public class QuestTests : TestWorld
 {
-    static readonly string[] PetAndLight = { "walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact", "wait 3" };
-
-    static GameObject InHouse(string name)
-    {
-        return System.Array.Find(GameObject.Find("House").GetComponentsInChildren<Transform>(true), t => t.name == name).gameObject;
-    }
-
     static void Level(LevelEnum level)
     {
         PlayLevel(level);
         RM.mamaManager.ToggleJumpscares(false);
         Do(PetAndLight);
+        Do("wait 3");
     }
 
     /// <summary>Lets time pass until the text is on screen; false when it never comes.</summary>
@@ -88,6 +82,7 @@ public class QuestTests : TestWorld
         list[2] = new QuestInfo { questType = QuestType.FEED_TATTLETAIL, advanceUponCompletion = true, activateAllQuestsOfType = true };
         list.Insert(3, new QuestInfo { questType = QuestType.FEED_TATTLETAIL, advanceUponCompletion = true, activationDelay = 2f });
         Do(PetAndLight);
+        Do("wait 3");
         Assert.True(bag.activeSelf && other.activeSelf);
         Do("walkto FoodBag", "press Interact");
         Assert.Equal(Interactable.State.Hidden, other.GetComponent<Interactable>().currentState);
@@ -107,6 +102,7 @@ public class QuestTests : TestWorld
         Do("wait 3");
         Assert.True(OnScreen("Open your present"));
         Do(PetAndLight);
+        Do("wait 3");
         Do("walkto ParentsDoor", "wait 3");
         GameManager.OnLevelRestart();
         Do("wait 1");

@@ -13,7 +13,7 @@ using Xunit;
 /// </summary>
 public abstract class TestWorld : IDisposable
 {
-    readonly TextWriter console = Console.Out;
+    readonly TextWriter console = System.Console.Out;
     protected readonly StringWriter output = new StringWriter();
 
     protected TestWorld()
@@ -32,7 +32,7 @@ public abstract class TestWorld : IDisposable
         Application.isEditor = false;
         Time.timeScale = 1f;
         UnityEngine.Random.InitState(1);
-        Console.SetOut(output);
+        System.Console.SetOut(output);
     }
 
     static void ResetStatics(Type t)
@@ -48,7 +48,7 @@ public abstract class TestWorld : IDisposable
     public void Dispose()
     {
         EngineLoop.Reset();
-        Console.SetOut(console);
+        System.Console.SetOut(console);
     }
 
     /// <summary>What the game and the Player printed so far.</summary>
@@ -88,6 +88,30 @@ public abstract class TestWorld : IDisposable
         Do("wait 3");
         GameManager.PlayLevel(level);
         Do("wait 5");
+    }
+
+    /// <summary>Walks to the pet and the flashlight and picks both up.</summary>
+    protected static readonly string[] PetAndLight = { "walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact" };
+
+    /// <summary>Plays the level and picks up the pet and the flashlight.</summary>
+    protected static void Carry(LevelEnum level = LevelEnum._1_ANightToRemember)
+    {
+        PlayLevel(level);
+        Do(PetAndLight);
+    }
+
+    /// <summary>Turns developer mode on, opens the console, types each command and closes it.</summary>
+    protected static void Console(params string[] commands)
+    {
+        Do("press BackQuote+Equals", "press Tab");
+        foreach (string c in commands) Do("type " + c);
+        Do("press Escape");
+    }
+
+    /// <summary>A part of the house, shown or hidden.</summary>
+    protected static GameObject InHouse(string name)
+    {
+        return Array.Find(GameObject.Find("House").GetComponentsInChildren<Transform>(true), t => t.name == name).gameObject;
     }
 
     protected static T Find<T>(string name) where T : Component

@@ -3,11 +3,6 @@ using Xunit;
 
 public class TriggerTests : TestWorld
 {
-    static GameObject InHouse(string name)
-    {
-        return System.Array.Find(GameObject.Find("House").GetComponentsInChildren<Transform>(true), t => t.name == name).gameObject;
-    }
-
     static bool StairsRan()
     {
         return InHouse("StairsLamp").activeSelf && Find<Light>("Light_BasementSteps").enabled && RM.tattletail.GetNeeds().GetBattery() > 0.9f
@@ -62,7 +57,8 @@ public class TriggerTests : TestWorld
     {
         PlayLevel(LevelEnum._3_MamasBoy);
         RM.mamaManager.ToggleJumpscares(false);
-        Do("walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact", "wait 3", "walkto MamaStatue", "wait 3");
+        Do(PetAndLight);
+        Do("wait 3", "walkto MamaStatue", "wait 3");
         AudioController.PlayMusic("music_seance");
         Do("walkto BasementAmbience");
         Assert.False(AudioController.IsPlaying("music_seance"));
