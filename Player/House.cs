@@ -8,7 +8,6 @@ using Actions = InteractableActions.Actions;
 static class House
 {
     static Transform root;
-    static readonly Dictionary<QuestType, QuestBase> quests = new Dictionary<QuestType, QuestBase>();
     static readonly Dictionary<string, PlayerSpawn> spawns = new Dictionary<string, PlayerSpawn>();
 
     /// <summary>The quests of each level after picking up the pet and the flashlight.</summary>
@@ -27,7 +26,6 @@ static class House
 
     public static void Build()
     {
-        quests.Clear();
         spawns.Clear();
         root = Obj("House").transform;
         Scenes.SetupObject(true);
@@ -71,13 +69,11 @@ static class House
     /// </summary>
     static T Quest<T>(GameObject go, QuestType type, string checkpoint = null) where T : QuestBase
     {
-        T quest = Add<T>(go, q =>
+        return Add<T>(go, q =>
         {
             q.questType = type;
             if (checkpoint != null) q.checkpoint = spawns[checkpoint];
         });
-        quests[type] = quest;
-        return quest;
     }
 
     static Interactable Interactive(GameObject go, string actionText, params Actions[] actions)
