@@ -24,6 +24,7 @@ static class Program
         "face NAME               turn to look at a named object",
         "walkto NAME             walk up to a named object",
         "screen                  print the texts on screen",
+        "look [NAME]             what the screen and speakers show of a named object; alone, every sound playing",
         "quit                    quit the game",
     };
 
@@ -81,6 +82,10 @@ static class Program
                 break;
             case "walkto": WalkTo(arg); break;
             case "screen": foreach (string text in ScreenTexts()) Console.WriteLine("[screen] " + text); break;
+            case "look":
+                if (arg.Length > 0) Look(arg);
+                else foreach (AudioSource s in Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying)) Console.WriteLine(Sound(s) + " at " + Speaker(s).name);
+                break;
             case "quit": Application.Quit(); break;
             default: Console.WriteLine("Unknown command: " + parts[0] + " (type 'help')"); break;
         }
@@ -163,7 +168,9 @@ static class Program
             Console.WriteLine("No button on screen labelled: " + label);
             return;
         }
-        button.onClick.Invoke();
+        // The engine's event system logs a handler's exception and goes on.
+        try { button.onClick.Invoke(); }
+        catch (Exception e) { Debug.LogException(e); }
         Run(Frame);
     }
 
@@ -233,4 +240,58 @@ static class Program
     }
 
     static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0f, v.z); }
+
+    /// <summary>A named object, shown or hidden.</summary>
+    static GameObject AnyNamed(string name)
+    {
+        return GameObject.Find(name) ?? Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+            .SelectMany(t => t.GetComponentsInChildren<Transform>(true)).FirstOrDefault(t => t.name == name)?.gameObject;
+    }
+
+    /// <summary>The object and its active children.</summary>
+    static IEnumerable<Transform> Parts(Transform t)
+    {
+        yield return t;
+        foreach (Transform child in t)
+            if (child.gameObject.activeSelf) foreach (Transform part in Parts(child)) yield return part;
+    }
+
+    /// <summary>Where a sound plays from: a sound item plays at the object that it follows.</summary>
+    static Transform Speaker(AudioSource s)
+    {
+        return s.GetComponent<AudioObject>() != null && s.transform.parent != null ? s.transform.parent : s.transform;
+    }
+
+    static string Sound(AudioSource s)
+    {
+        AudioObject item = s.GetComponent<AudioObject>();
+        return "sound " + (item != null ? item.audioItem.Name : s.clip.name) + ", volume " + s.volume.ToString("F2");
+    }
+
+    /// <summary>What a renderer and speakers would show of the object and its active children.</summary>
+    static void Look(string name)
+    {
+        GameObject target = AnyNamed(name);
+        if (target == null)
+        {
+            Console.WriteLine("No object named: " + name);
+            return;
+        }
+        Console.WriteLine(target.name + ": " + (target.activeInHierarchy ? "active" : "hidden") + ", rotation " + target.transform.eulerAngles);
+        List<Transform> parts = Parts(target.transform).ToList();
+        foreach (Transform part in parts)
+        {
+            var lines = new List<string>();
+            if (part.GetComponent<Light>() is Light l) lines.Add("light " + (l.enabled ? "on" : "off") + ", intensity " + l.intensity.ToString("F2"));
+            if (part.GetComponent<Renderer>() is Renderer r)
+                lines.Add((r.enabled ? "materials " : "hidden materials ") + string.Join("; ", r.sharedMaterials.Where(m => m != null)
+                    .Select(m => string.Join(" ", new[] { m.name }.Concat(m.properties.Select(p => p.Key + " " + p.Value))))));
+            if (part.GetComponent<ParticleSystem>() is ParticleSystem ps) lines.Add("particles " + (ps.isPlaying ? "playing" : "stopped"));
+            if (part.GetComponent<AudioSource>() is AudioSource s && s.isPlaying) lines.Add(Sound(s));
+            if (part.GetComponent<AudioLowPassFilter>() is AudioLowPassFilter f && f.enabled) lines.Add("low-pass " + Mathf.RoundToInt(f.cutoffFrequency) + " Hz");
+            foreach (string line in lines) Console.WriteLine("  " + (part == target.transform ? "" : part.name + ": ") + line);
+        }
+        foreach (var drawn in Graphics.calls.Where(c => parts.Any(p => (c.position - p.position).magnitude < 0.001f)).GroupBy(c => c.material.name))
+            Console.WriteLine("  drawn: " + drawn.Count() + " meshes of " + drawn.Key);
+    }
 }

@@ -55,7 +55,7 @@ public class PartsTests : TestWorld
         for (int frame = 0; frame < 120; frame++)
         {
             Frames(1);
-            List<MaterialPropertyBlock> shells = Graphics.calls.Where(c => c.Key == fur.FurMaterial).Select(c => c.Value).ToList();
+            List<MaterialPropertyBlock> shells = Graphics.calls.Where(c => c.material == fur.FurMaterial).Select(c => c.properties).ToList();
             Assert.Equal(fur.Layers, shells.Count);
             for (int i = 0; i < shells.Count; i++)
             {
@@ -72,7 +72,7 @@ public class PartsTests : TestWorld
         Assert.InRange(wind, 0.001f, fur.WindStrength);
         fur.Layers = -2;
         Frames(1);
-        Assert.DoesNotContain(Graphics.calls, c => c.Key == fur.FurMaterial);
+        Assert.DoesNotContain(Graphics.calls, c => c.material == fur.FurMaterial);
     }
 
     [Fact]

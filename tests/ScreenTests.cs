@@ -130,4 +130,37 @@ public class ScreenTests : TestWorld
         Do("wait 3", "click Quit");
         Assert.True(EngineLoop.QuitRequested);
     }
+
+    /// <summary>What one Player command printed.</summary>
+    string Printed(string line)
+    {
+        int start = Output.Length;
+        Do(line);
+        return Output.Substring(start);
+    }
+
+    [Fact]
+    public void LookShowsLightsDoorsMaterialsDrawnShellsAndSounds()
+    {
+        Carry();
+        Assert.Contains("sound radio_music, volume 1.00 at Radio", Printed("look"));
+        Assert.Contains("drawn: 8 meshes of TattletailFur", Printed("look CarriedTattletail"));
+        Assert.Contains("light off", Printed("look Light_BasementSteps"));
+        Do("walkto BasementAmbience");
+        Assert.Contains("BasementDoor: active, rotation (-0.00, 90.00, 0.00)", Printed("look BasementDoor"));
+        Assert.Contains("light on, intensity 1.50", Printed("look Light_BasementSteps"));
+        string candle = Printed("look Candle1");
+        Assert.Contains("materials CandleWax (Instance) _EmissionColor RGBA(1.000, 1.000, 1.000, 1.000)", candle);
+        Assert.Contains("Flame: particles playing", candle);
+        Assert.Contains("No object named: Nothing", Printed("look Nothing"));
+    }
+
+    [Fact]
+    public void AHandlerThatThrowsIsLoggedAndThePlayerGoesOn()
+    {
+        Menu();
+        Do("wait 3", "click Options", "click Adjust Brightness", "wait 3.9", "click Confirm");
+        Assert.Contains("Exception: System.NullReferenceException", Output);
+        Assert.Contains("[screen] Confirm", Printed("screen"));
+    }
 }

@@ -22,6 +22,9 @@ namespace UnityEngine
         public void SetColor(string property, Color value) { props[property] = value; }
         public float GetFloat(string property) { return props.TryGetValue(property, out object v) ? (float)v : 0f; }
         public void SetFloat(string property, float value) { props[property] = value; }
+
+        /// <summary>Not engine API: the properties set on it, for the Player to show.</summary>
+        public IEnumerable<KeyValuePair<string, object>> properties { get { return props; } }
     }
 
     public sealed class MaterialPropertyBlock
@@ -99,15 +102,15 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        /// <summary>Not engine API: one entry per DrawMesh call of this frame, with a copy of its properties.</summary>
-        public static readonly List<KeyValuePair<Material, MaterialPropertyBlock>> calls = new List<KeyValuePair<Material, MaterialPropertyBlock>>();
+        /// <summary>Not engine API: one entry per DrawMesh call of this frame, with a copy of its properties and where it drew.</summary>
+        public static readonly List<(Material material, MaterialPropertyBlock properties, Vector3 position)> calls = new List<(Material, MaterialPropertyBlock, Vector3)>();
 
         public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submeshIndex,
             MaterialPropertyBlock properties, Rendering.ShadowCastingMode castShadows, bool receiveShadows)
         {
             var copy = new MaterialPropertyBlock();
             if (properties != null) foreach (var v in properties.values) copy.values[v.Key] = v.Value;
-            calls.Add(new KeyValuePair<Material, MaterialPropertyBlock>(material, copy));
+            calls.Add((material, copy, matrix.MultiplyPoint3x4(Vector3.zero)));
         }
     }
 
