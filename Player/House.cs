@@ -1,5 +1,5 @@
-// The placeholder house that every level but the commercial loads: the ground floor at height 0,
-// the basement at -3. Its quest order depends on the level being played.
+// The placeholder house that every level but the commercial loads. Its quest order depends on the
+// level being played.
 using System.Collections.Generic;
 using UnityEngine;
 using static Build;
@@ -7,6 +7,13 @@ using Actions = InteractableActions.Actions;
 
 static class House
 {
+    /// <summary>
+    /// The game's code takes height zero to separate the floors, and the player above 1.25 to be
+    /// upstairs and below -1.25 in the basement: the house stands with its ground floor at 1.5 and
+    /// its basement 3 lower. Positions inside it are given from the ground floor.
+    /// </summary>
+    public const float GroundFloorHeight = 1.5f, BasementHeight = -1.5f;
+
     static Transform root;
     static readonly Dictionary<string, PlayerSpawn> spawns = new Dictionary<string, PlayerSpawn>();
 
@@ -16,7 +23,7 @@ static class House
         switch (level)
         {
             case LevelEnum._2_MinorMischief: return new[] { QuestType.GROOM_TATTLETAIL, QuestType.CHARGE_TATTLETAIL, QuestType.GO_TO_BED };
-            case LevelEnum._3_MamasBoy: return new[] { QuestType.LOOK_AT_MAMA, QuestType.INVESTIGATE_GRINDING, QuestType.GO_TO_BED };
+            case LevelEnum._3_MamasBoy: return new[] { QuestType.INVESTIGATE_GRINDING, QuestType.LOOK_AT_MAMA, QuestType.GO_TO_BED };
             case LevelEnum._4_FunnyGames: return new[] { QuestType.START_SEANCE, QuestType.RESTART_SEANCE_1, QuestType.FIND_HIDDEN_CANDLE, QuestType.FINISH_SEANCE, QuestType.GO_TO_BED };
             case LevelEnum._6_TheParty: return new[] { QuestType.INVESTIGATE_CONVERSATION, QuestType.HIDE_1, QuestType.SEEK_1, QuestType.GO_TO_BED };
             case LevelEnum._8_Christmas: return new[] { QuestType.FEED_TATTLETAIL, QuestType.BRING_VHS_TO_TV };
@@ -27,7 +34,7 @@ static class House
     public static void Build()
     {
         spawns.Clear();
-        root = Obj("House").transform;
+        root = Obj("House", null, 0f, GroundFloorHeight, 0f).transform;
         Scenes.SetupObject(true);
         Add<HouseManager>(Obj("HouseManager", root));
         Add<LightsController>(Obj("LightsController", root));
@@ -123,6 +130,7 @@ static class House
         Spawn("Hallway", 0f, 0f, 12f, 0f);
         Spawn("Charger", -4f, 0f, 4f, 0f);
         Spawn("Bedroom", -4f, 0f, 10f, 0f);
+        Spawn("Basement", 10f, -3f, 4f, 0f);
     }
 
     static void LightsAndDoors()
@@ -142,7 +150,7 @@ static class House
         HouseLight(HouseManager.LightType.ChristmasTree, 3f, 2f, 2f);
         HouseLight(HouseManager.LightType.BasementSteps, 8f, -0.5f, 1f, false);
         HouseLight(HouseManager.LightType.BasementHallwayToMainRoom, 10f, -1f, 4f);
-        HouseLight(HouseManager.LightType.BasementMainRoom, 10f, -1f, 8f);
+        HouseLight(HouseManager.LightType.BasementMainRoom, 10f, -1f, 8f, false);
         HouseLight(HouseManager.LightType.Pentagram, 10f, -2.5f, 9f, false);
 
         Add<HouseDoor>(Box("BasementDoor", root, new Vector3(8f, 1f, 0f), new Vector3(1f, 2f, 0.1f))).doorType = HouseManager.DoorType.BasementSteps;
@@ -190,7 +198,22 @@ static class House
         PetModel(pet.transform);
         QuestItem("Flashlight", new Vector3(-1.5f, 0.8f, 3f), QuestType.GRAB_FLASHLIGHT, "Flashlight",
             "Find a light", "Pick up the flashlight", "Pick Up", Actions.PickUpFlashlight, Actions.CompleteQuest);
-        Add<PropSpawner>(Obj("EggSpawner", root, 2f, 0.1f, 8f)).eggIndex = 1;
+        // An egg in each room that GD.eggs names; the living room's and the foyer's come with the
+        // hide and seek, the tree's on Christmas.
+        Egg("EggSpawner", 1, 5.5f, 0.1f, 4.5f);
+        Egg("KidBedroomEgg", 4, -5.5f, 0.1f, 11f);
+        Egg("BasementEgg", 5, 12.5f, -2.9f, 6f);
+        Egg("BasementStepsEgg", 6, 8f, -1.5f, 3f);
+        Egg("ParentsRoomEgg", 7, 7.5f, 0.1f, 13f);
+        if (GD.currentLevel == LevelEnum._8_Christmas) Egg("ChristmasTreeEgg", 8, 3.5f, 0.1f, 1.5f);
+    }
+
+    static GameObject Egg(string name, int index, float x, float y, float z, bool shown = true)
+    {
+        GameObject go = Obj(name, root, x, y, z);
+        go.SetActive(shown);
+        Add<PropSpawner>(go).eggIndex = index;
+        return go;
     }
 
     static void CareStations()
@@ -208,7 +231,7 @@ static class House
             i.conditions.requireTattletail = true;
             i.holdTime = 1f;
         }
-        Station("FoodBowl", new Vector3(4f, 0.3f, 7f), "Feed", Actions.FeedTattletail);
+        Station("FoodBowl", new Vector3(4.5f, 0.3f, 7.5f), "Feed", Actions.FeedTattletail);
         Station("Brush", new Vector3(4f, 0.9f, 10f), "Groom", Actions.GroomTattletail);
         Station("Charger", new Vector3(-4f, 0.5f, 7f), "Charge", Actions.ChargeTattletail);
 
@@ -275,6 +298,7 @@ static class House
             s.clip = Clip("basement_radio", 8f);
             s.loop = true;
         });
+        Add<AudioSourceCompanion>(basementRadio);
         Add<LocationSoundFilter>(basementRadio);
 
         GameObject junk = Obj("BasementJunk", root, 11f, -2.5f, 3f);
@@ -297,7 +321,7 @@ static class House
         stairs.hintAction.hintText = "Stay close to the light";
 
         Trigger grinding = Volume("GrindingTrigger", root, new Vector3(10f, -2f, 6f), new Vector3(4f, 3f, 3f));
-        Quest<QuestTrigger>(grinding.gameObject, QuestType.INVESTIGATE_GRINDING).questName = "Find the grinding noise";
+        Quest<QuestTrigger>(grinding.gameObject, QuestType.INVESTIGATE_GRINDING, "Basement").questName = "Find the grinding noise";
         grinding.soundActions.Add(new TriggerActionPlaySound { soundName = "", stopMusic = true });
         grinding.houseActions.Add(new TriggerActionHouseData { lights = new[] { new LightData { lightType = HouseManager.LightType.BasementMainRoom, on = true } }, doors = new DoorData[0] });
         CheckpointObjectDeactivate checkpoint = Add<CheckpointObjectDeactivate>(grinding.gameObject);
@@ -334,11 +358,13 @@ static class House
         Add<LoopVHSSound>(vhs);
         StandaloneSound whispers = Add<StandaloneSound>(Obj("SeanceWhispers", hiddenSet.transform, 10f, -2f, 9f), s =>
         {
-            s.soundName = "mama_bark";
+            s.soundName = "seance_whispers";
             s.infinite = true;
             s.loopDelay = 4f;
             s.overrideSoundCarryDist = true;
         });
+        GameObject seanceLight = Obj("SeanceLight", room, 10f, -1.5f, 9f);
+        Add<Light>(seanceLight, l => l.color = Color.red);
         GameObject presents = Obj("Presents", room, 10f, -2.8f, 9f);
         presents.SetActive(false);
 
@@ -363,18 +389,18 @@ static class House
         Quest<QuestInterruptSeance>(Obj("SeanceInterrupt", room), QuestType.FIND_HIDDEN_CANDLE, null, q =>
         {
             q.questName = "Something is coming";
-            q.candlesToToggleOff.Add(candleSet);
-            q.candlesToToggleOn.Add(hiddenSet);
+            q.candlesToToggleOff.Add(hiddenSet);
+            q.candlesToToggleOn.Add(candleSet);
         });
         Quest<QuestFinishSeance>(Obj("SeanceFinish", room), QuestType.FINISH_SEANCE, null, q =>
         {
             q.questName = "Finish the seance";
-            q.lights = new List<GameObject> { root.Find("Light_" + HouseManager.LightType.BasementMainRoom).gameObject };
+            q.lights = new List<GameObject> { seanceLight };
             q.presentsHolder = presents;
             q.objectsToDeactivate = new List<GameObject> { vhs };
             q.particles = particles;
             q.particlesB = particlesB;
-            q.candles = candles;
+            q.candles = new[] { candles[0], candles[1], pentagram };
         });
     }
 
@@ -389,14 +415,10 @@ static class House
         Volume("ConvoStopTrigger", root, new Vector3(-4f, 1f, 11f), new Vector3(2f, 2f, 1f))
             .toggleActions.Add(new TriggerActionToggleObject { objectToToggle = convo, enabled = false });
 
-        GameObject friend = Obj("Friend", root, -3f, 0.5f, 10f);
+        GameObject friend = Obj("Friend", root, -3f, 0.5f, 6.5f);
         PetModel(friend.transform);
-        GameObject egg = Obj("HideEgg", root, -3f, 0.1f, 10f);
-        egg.SetActive(false);
-        Add<PropSpawner>(egg).eggIndex = 2;
-        GameObject eggB = Obj("HideEggB", root, -2f, 0.1f, 11f);
-        eggB.SetActive(false);
-        Add<PropSpawner>(eggB).eggIndex = 3;
+        GameObject egg = Egg("HideEgg", 2, -3f, 0.1f, 6.5f, false);
+        GameObject eggB = Egg("HideEggB", 3, 1f, 0.1f, -1.5f, false);
         Quest<QuestHide>(Obj("HideAndSeek", root), QuestType.HIDE_1, "Bedroom", q =>
         {
             q.questName = "Play hide and seek";

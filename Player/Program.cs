@@ -211,27 +211,28 @@ static class Program
 
     /// <summary>
     /// Walks with the Vertical axis until about a metre from the object; between the floors the
-    /// player goes down or up the stairs as it walks.
+    /// player goes down or up the stairs as it walks, and stands on the object's floor when it stops.
     /// </summary>
     static void WalkTo(string name)
     {
+        const float near = 1.2f;
         GameObject target = Named(name);
         if (target == null) return;
         Transform player = RM.fpsController.transform;
-        float floor = target.transform.position.y > -0.2f ? 0f : -3f;
+        float floor = target.transform.position.y > 0f ? House.GroundFloorHeight : House.BasementHeight;
         float startY = player.position.y;
         Vector3 start = player.position;
-        float total = Flat(target.transform.position - start).magnitude;
+        float total = Flat(target.transform.position - start).magnitude - near;
         for (float t = 0f; t < 30f && !EngineLoop.QuitRequested; t += Frame)
         {
             if (RM.fpsController == null || target == null || !target.activeInHierarchy) break;
             Vector3 gap = Flat(target.transform.position - player.position);
-            if (gap.magnitude < 1.2f) break;
+            if (gap.magnitude < near) break;
             Face(name);
             Input.SetAxis("Vertical", 1f);
             EngineLoop.Step(Frame);
             if (RM.fpsController == null) break;
-            float done = total > 0f ? 1f - Flat(target.transform.position - player.position).magnitude / total : 1f;
+            float done = total > 0f ? Mathf.Clamp01(1f - (Flat(target.transform.position - player.position).magnitude - near) / total) : 1f;
             player.position = new Vector3(player.position.x, Mathf.Lerp(startY, floor, done), player.position.z);
         }
         Input.SetAxis("Vertical", 0f);

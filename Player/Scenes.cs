@@ -270,7 +270,7 @@ static class Scenes
         }
         Sound(0.3f, false, "servo", "vhs_cam_change", "interact_disabled");
         Sound(1f, false, "vhs_glitch", "flashlight_die", "door_open", "loudknock", "shatter", "sting_scary", "mama_run", "mama_run_enter", "mama_bark", "mama_alert_enter", "music_sting_alert");
-        Sound(2f, false, "mom_yawn", "tt_pickup", "tt_laugh", "tt_scream", "tt_eat", "tt_wantsBrushing", "tt_low_battery", "tt_bark", "tt_tired", "tt_sing", "tt_warning", "tt_hide_chatter", "tt_no_peeking", "convo_mom", "convo_dad");
+        Sound(2f, false, "mom_yawn", "tt_pickup", "tt_laugh", "tt_scream", "tt_eat", "tt_wantsBrushing", "tt_low_battery", "tt_bark", "tt_tired", "tt_sing", "tt_warning", "tt_hide_chatter", "tt_no_peeking", "convo_mom", "convo_dad", "seance_whispers");
         Sound(3f, false, "mama_idle", "music_sting_ending");
         Sound(6f, false, "tt_mama_conversation", "music_seance");
         Sound(12f, false, "phone_ending");

@@ -29,14 +29,32 @@ public class EggPhoneScareTests : TestWorld
     {
         PlayLevel(LevelEnum._1_ANightToRemember);
         Assert.Contains("giftegg", EggColour(GameObject.Find("EggSpawner")));
-        Do("walkto prop_Egg", "press Interact");
-        Assert.Null(GameObject.Find("prop_Egg"));
+        Do("walkto EggSpawner", "press Interact");
+        Assert.Null(GameObject.Find("EggSpawner").GetComponentInChildren<Interactable>());
         Do("press BackQuote+Equals", "press Tab", "type scene menu", "wait 5");
         Assert.True(OnScreen("[ 1 / 8 ]"));
         GameManager.PlayLevel(LevelEnum._1_ANightToRemember);
         Do("wait 5");
         Assert.True(OnScreen("Open your present"));
-        Assert.Null(GameObject.Find("prop_Egg"));
+        Assert.Null(GameObject.Find("EggSpawner").GetComponentInChildren<Interactable>());
+    }
+
+    [Fact]
+    public void EveryEggIsFoundByPlayingTheLevelsAndTheLastUnlocksTheAchievement()
+    {
+        // The party's hide and seek leaves the living room's and the foyer's eggs.
+        Carry(LevelEnum._6_TheParty);
+        RM.mamaManager.ToggleJumpscares(false);
+        Do("wait 3", "walkto ParentsDoor", "wait 20", "walkto HideEgg", "press Interact", "walkto HideEggB", "press Interact");
+        Assert.True(GD.HasCollectedEgg(2) && GD.HasCollectedEgg(3));
+        // The tree's egg waits for Christmas; the others are in every level.
+        GameManager.PlayLevel(LevelEnum._8_Christmas);
+        Do("wait 5");
+        RM.mamaManager.MakeSpawnerManual();
+        foreach (string egg in new[] { "EggSpawner", "ChristmasTreeEgg", "KidBedroomEgg", "ParentsRoomEgg", "BasementStepsEgg", "BasementEgg" })
+            Do("walkto " + egg, "press Interact");
+        Assert.Equal(8, GD.currentEggsCollected);
+        Assert.Contains("EVERY_EGG", Steamworks.SteamUserStats.achievements);
     }
 
     [Fact]

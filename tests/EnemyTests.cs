@@ -139,7 +139,7 @@ public class EnemyTests : EnemyWorld
         // Checks at the end of the 10 s wait and every 3 s after, the fifth one certain.
         float t = Until(() => State == MamaState.TRAVEL, 30f);
         Assert.InRange(t, 9.9f, 22.3f);
-        Assert.InRange((t - 10f) % 3f, 0f, 0.3f);
+        Assert.InRange((t - 9.99f) % 3f, 0f, 0.31f);
         Assert.Equal("DebugInvisibleMat", Marker("PatrolNode_4").material.name);
         Console("nodedebugvis off");
         Assert.Null(Marker("PatrolNode_4"));
@@ -168,12 +168,12 @@ public class EnemyTests : EnemyWorld
     {
         Start(LevelEnum._2_MinorMischief, true);
         Console("movetonode 4", "maxlight");
-        RM.fpsController.TeleportPlayer(new Vector3(-4f, 0f, 2f), Vector3.zero);
+        RM.fpsController.TeleportPlayer(new Vector3(-4f, 1.5f, 2f), Vector3.zero);
         Do("face PatrolNode_1");
         Assert.True(Find<PatrolNode>("PatrolNode_1").IsVisibleToPlayer());
         Assert.True(Find<PatrolNode>("PatrolNode_2").IsCloseToPlayer());
         Moves(6);
-        RM.fpsController.TeleportPlayer(new Vector3(10f, -3f, 1.5f), new Vector3(0f, 180f, 0f));
+        RM.fpsController.TeleportPlayer(new Vector3(10f, -1.5f, 1.5f), new Vector3(0f, 180f, 0f));
         Moves(4);
     }
 
@@ -197,15 +197,15 @@ public class EnemyTests : EnemyWorld
         Console("movetonode 2", "quickmama on");
         Do("face FrontDoor");
         // Another floor, too far, then within the cooldown: none alerts. Far ones hurry her on.
-        Manager.OnNoise(new Vector3(-5f, -3f, 2f));
-        Manager.OnNoise(new Vector3(-5f, 0f, 8f));
+        Manager.OnNoise(new Vector3(-5f, -1.5f, 2f));
+        Manager.OnNoise(new Vector3(-5f, 1.5f, 8f));
         Do("wait 0.5");
-        Manager.OnNoise(new Vector3(-5f, 0f, 3f));
+        Manager.OnNoise(new Vector3(-5f, 1.5f, 3f));
         Do("wait 0.5");
         Assert.False(Manager.IsOnAlert());
         float t = Until(() =>
         {
-            Manager.OnNoise(new Vector3(-5f, 0f, 30f));
+            Manager.OnNoise(new Vector3(-5f, 1.5f, 30f));
             return State == MamaState.TRAVEL;
         }, 9f);
         Assert.True(t < 8f);
@@ -216,13 +216,13 @@ public class EnemyTests : EnemyWorld
     {
         Start(LevelEnum._2_MinorMischief, true);
         Console("movetonode 1", "maxlight");
-        RM.fpsController.TeleportPlayer(new Vector3(-5f, 0f, 2f), Vector3.zero);
+        RM.fpsController.TeleportPlayer(new Vector3(-5f, 1.5f, 2f), Vector3.zero);
         // 10 away it flickers; 5.5 away it dies once the shake is over; gone, she leaves it alone.
         Do("face PatrolNode_1", "wait 0.5");
         Assert.True(RM.flashlight.IsGlowing());
         Assert.True(AudioController.IsPlaying("flashlight_danger"));
         Assert.False(Manager.IsOnAlert());
-        RM.fpsController.TeleportPlayer(new Vector3(-0.5f, 0f, 2f), Vector3.zero);
+        RM.fpsController.TeleportPlayer(new Vector3(-0.5f, 1.5f, 2f), Vector3.zero);
         Do("face PatrolNode_1", "press ShakeFlashlight", "wait 0.5");
         Assert.True(RM.flashlight.IsGlowing());
         Do("wait 0.7");

@@ -78,11 +78,11 @@ public class FlashlightTests : TestWorld
     {
         Carry(LevelEnum._3_MamasBoy);
         Console("maxlight");
-        Do("wait 3", "walkto MamaStatue");
+        Do("wait 3", "walkto BasementAmbience", "wait 3", "walkto MamaStatue");
         Assert.True(AudioController.IsPlaying("flashlight_die"));
         Assert.False(RM.flashlight.IsGlowing());
         Do("press ShakeFlashlight", "wait 2");
         Assert.False(RM.flashlight.IsGlowing());
-        Assert.True(OnScreen("Find the grinding noise"));
+        Assert.True(OnScreen("Bedtime"));
     }
 }

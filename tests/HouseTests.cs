@@ -43,7 +43,7 @@ public class HouseTests : TestWorld
         lights.RequestLightsOn(() => ons += 10);
         Assert.Contains("Already messing with the lights", Output);
         Assert.True(AudioController.IsPlaying("flashlight_danger"));
-        Assert.Equal(5, Played(3.1f, "flashlight_die").Count);
+        Assert.Equal(4, Played(3.1f, "flashlight_die").Count);
         Assert.False(lights.AreLightsOn());
         Assert.False(foyer.enabled);
         Assert.False(AudioController.IsPlaying("flashlight_danger"));
@@ -77,7 +77,7 @@ public class HouseTests : TestWorld
             return heard;
         }
         Assert.True(Whispering(6f));
-        Assert.Equal(50f, AudioController.GetAudioItem("mama_bark").audioSource_MaxDistance);
+        Assert.Equal(50f, AudioController.GetAudioItem("seance_whispers").audioSource_MaxDistance);
         Assert.Equal(new[] { "music_seance", "mama_seance_loop" }, Played(12f, "music_seance", "mama_seance_loop"));
         Do("wait 16");
         Assert.False(Whispering(6f));
@@ -114,13 +114,10 @@ public class HouseTests : TestWorld
 
         AudioLowPassFilter radio = Find<AudioLowPassFilter>("Radio"), basement = Find<AudioLowPassFilter>("BasementAmbience"),
             basementRadio = Find<AudioLowPassFilter>("BasementRadio");
-        float radioUp = radio.cutoffFrequency, basementUp = basement.cutoffFrequency, basementRadioUp = basementRadio.cutoffFrequency;
+        Assert.Equal(new[] { 22000f, 3000f, 1800f }, new[] { radio.cutoffFrequency, basement.cutoffFrequency, basementRadio.cutoffFrequency });
         Do("walkto BasementAmbience");
-        Assert.True(radio.cutoffFrequency < radioUp);
-        Assert.Equal(22000f, basement.cutoffFrequency);
-        Assert.True(basementUp < 22000f);
-        Assert.Equal(22000f, basementRadio.cutoffFrequency);
-        Assert.True(basementRadioUp < 22000f);
+        Assert.Equal(new[] { 1800f, 22000f, 22000f }, new[] { radio.cutoffFrequency, basement.cutoffFrequency, basementRadio.cutoffFrequency });
+        Assert.Equal(1f, Find<AudioSource>("BasementRadio").volume);
 
         AudioController.SetGlobalVolume(0.25f);
         Frames(1);

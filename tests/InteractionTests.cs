@@ -15,7 +15,7 @@ public class InteractionTests : TestWorld
         Assert.True(RM.tattletail.GetIsCarrying());
         Assert.False(OnScreen("[Pick Up]"));
         RM.tattletail.GetNeeds().SetLowHunger();
-        Do("walkto FoodBowl");
+        Do("walkto Charger", "walkto FoodBowl");
         Assert.True(OnScreen("[Feed]\n(HOLD)"));
         Do("hold Interact 0.5");
         Assert.Matches(@"\[screen\] HoldBar (4[5-9]|5\d)%", Output);

@@ -22,10 +22,10 @@ public class JumpscareTests : EnemyWorld
         Assert.Equal(LevelEnum._2_MinorMischief, GD.currentLevel);
         // The quests up to the checkpoint's are done, and the player is on its spawn.
         Assert.True(OnScreen("Tattletail is tired"));
-        Assert.Equal(new Vector3(4f, 0f, 4f), RM.fpsController.transform.position);
+        Assert.Equal(Find<PlayerSpawn>("PlayerSpawn_Kitchen").GetPosition(), RM.fpsController.transform.position);
         Assert.True(RM.flashlight.GetIsCarrying());
         Do("axis Vertical 1 0.2");
-        Assert.NotEqual(new Vector3(4f, 0f, 4f), RM.fpsController.transform.position);
+        Assert.NotEqual(Find<PlayerSpawn>("PlayerSpawn_Kitchen").GetPosition(), RM.fpsController.transform.position);
     }
 
     [Fact]
@@ -53,7 +53,7 @@ public class JumpscareTests : EnemyWorld
     {
         Start(LevelEnum._2_MinorMischief, true);
         Console("movetonode 1", "maxlight");
-        RM.fpsController.TeleportPlayer(new Vector3(-5f, 0f, 2f), Vector3.zero);
+        RM.fpsController.TeleportPlayer(new Vector3(-5f, 1.5f, 2f), Vector3.zero);
         Do("face PatrolNode_1");
         Console("tankhunger", "tankgrooming", "tankbattery");
         Assert.Equal(MamaState.INACTIVE, State);
@@ -73,6 +73,6 @@ public class JumpscareTests : EnemyWorld
         Manager.RequestJumpscareDeath(true);
         Do("wait 8");
         Assert.True(OnScreen("Go to bed"));
-        Assert.Equal(new Vector3(4f, 0f, 4f), RM.fpsController.transform.position);
+        Assert.Equal(Find<PlayerSpawn>("PlayerSpawn_Kitchen").GetPosition(), RM.fpsController.transform.position);
     }
 }

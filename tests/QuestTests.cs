@@ -76,7 +76,7 @@ public class QuestTests : TestWorld
         GameObject bag = InHouse("FoodBag");
         GameObject other = Object.Instantiate(bag, bag.transform.parent);
         other.name = "OtherBag";
-        other.transform.position = new Vector3(-4.5f, 0.9f, 9f);
+        other.transform.localPosition = new Vector3(-4.5f, 0.9f, 9f);
         other.GetComponent<QuestBase>().RegisterSelf();
         List<QuestInfo> list = RM.questOrder.questList;
         list[2] = new QuestInfo { questType = QuestType.FEED_TATTLETAIL, advanceUponCompletion = true, activateAllQuestsOfType = true };
@@ -119,13 +119,13 @@ public class QuestTests : TestWorld
     public void LookingAtTheStatueForItsTimeCompletesTheSightQuest()
     {
         Level(LevelEnum._3_MamasBoy);
-        Do("walkto HallEndWall", "axis Horizontal 1 1.2", "face MamaStatue", "wait 1.5");
+        Do("walkto BasementAmbience", "wait 3", "walkto Phone", "walkto HallEndWall", "axis Horizontal 1 1.2", "face MamaStatue", "wait 1.5");
         Assert.True(RM.questOrder.IsQuestActive());
         Do("wait 3");
         Assert.NotNull(GameObject.Find("MamaStatue"));
         Do("wait 1");
         Assert.Null(GameObject.Find("MamaStatue"));
-        Assert.True(WaitFor("Find the grinding noise", 3f));
+        Assert.True(WaitFor("Bedtime", 3f));
     }
 
     [Fact]
@@ -170,10 +170,14 @@ public class QuestTests : TestWorld
         Do("wait 20");
         Assert.True(Shake() > low * 1.5f);
         Assert.True(WaitFor("Something is coming", 5f));
+        Assert.True(InHouse("CandleSet").activeSelf);
+        Assert.False(InHouse("HiddenCandleSet").activeSelf);
         Assert.True(WaitFor("Finish the seance", 8f));
         Assert.False(InHouse("Presents").activeSelf);
         Do("wait 5.1");
         Assert.True(InHouse("Presents").activeSelf);
+        Assert.False(Find<Candle>("Candle1").flameParticles.isPlaying || Find<Candle>("PentagramCandle").flameParticles.isPlaying);
+        Assert.False(InHouse("SeanceLight").activeSelf);
         Assert.False(InHouse("VHSTape").activeSelf);
         Assert.True(WaitFor("Bedtime", 6f));
     }

@@ -53,15 +53,25 @@ public class TriggerTests : TestWorld
     }
 
     [Fact]
-    public void ReachingTheCheckpointStopsTheMusicAndSwitchesOffWhatItLists()
+    public void ReachingTheCheckpointStopsTheMusicAndSwitchesOffWhatItListsAndARestartResumesThere()
     {
         PlayLevel(LevelEnum._3_MamasBoy);
         RM.mamaManager.ToggleJumpscares(false);
         Do(PetAndLight);
-        Do("wait 3", "walkto MamaStatue", "wait 3");
+        Do("wait 3");
         AudioController.PlayMusic("music_seance");
+        Assert.False(Find<Light>("Light_BasementMainRoom").enabled);
         Do("walkto BasementAmbience");
         Assert.False(AudioController.IsPlaying("music_seance"));
+        Assert.True(Find<Light>("Light_BasementMainRoom").enabled);
+        Assert.False(InHouse("BasementJunk").activeSelf);
+        Assert.True(StairsRan());
+        Assert.False(InHouse("BasementStairsTrigger").activeSelf);
+
+        // A restart resumes on the checkpoint's spawn, with the scene as the checkpoint left it.
+        GameManager.OnLevelRestart();
+        Do("wait 3");
+        Assert.Equal(Find<PlayerSpawn>("PlayerSpawn_Basement").GetPosition(), RM.fpsController.transform.position);
         Assert.True(Find<Light>("Light_BasementMainRoom").enabled);
         Assert.False(InHouse("BasementJunk").activeSelf);
         Assert.True(StairsRan());
