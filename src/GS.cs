@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
@@ -46,5 +48,17 @@ public static class GS
         GameConsole.AddCallback("setlowhunger", () => RM.tattletail.GetNeeds().SetLowHunger(), "Set Tattletail's hunger low.");
         GameConsole.AddCallback("setlowgrooming", () => RM.tattletail.GetNeeds().SetLowGrooming(), "Set Tattletail's grooming low.");
         GameConsole.AddCallback("setlowbattery", () => RM.tattletail.GetNeeds().SetLowBattery(), "Set Tattletail's battery low.");
+        GameConsole.AddCallback("recolor", Recolor, "Recolor a named object: recolor NAME COLOR (" + string.Join(", ", Enum.GetNames(typeof(RecolorType))) + ").");
+    }
+
+    /// <summary>
+    /// A name that no shown object has, or a colour that RecolorType lacks, is refused.
+    /// </summary>
+    static void Recolor(List<string> args)
+    {
+        GameObject obj = args.Count == 2 ? GameObject.Find(args[0]) : null;
+        if (obj == null || !Enum.TryParse(args[1], true, out RecolorType color) || !Enum.IsDefined(typeof(RecolorType), color))
+            throw new FormatException();
+        RM.recolorManager.RecolorObject(obj, color);
     }
 }

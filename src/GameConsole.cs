@@ -139,30 +139,39 @@ public class GameConsole : MonoBehaviour
             return;
         }
 
+        string badArguments = "Bad arguments for " + name + ": " + command.description;
         Delegate callback = command.callback;
-        if (callback is Action<List<string>>)
+        try
         {
-            ((Action<List<string>>)callback)(args);
+            if (callback is Action<List<string>>)
+            {
+                ((Action<List<string>>)callback)(args);
+            }
+            else if (callback is Action<string> && args.Count == 1)
+            {
+                ((Action<string>)callback)(args[0]);
+            }
+            else if (callback is Action && args.Count == 0)
+            {
+                ((Action)callback)();
+            }
+            else if (callback is Action<int> && args.Count == 1 && int.TryParse(args[0], out int intValue))
+            {
+                ((Action<int>)callback)(intValue);
+            }
+            else if (callback is Action<bool> && args.Count == 1 && TryParseBool(args[0], out bool boolValue))
+            {
+                ((Action<bool>)callback)(boolValue);
+            }
+            else
+            {
+                Print(badArguments);
+            }
         }
-        else if (callback is Action<string> && args.Count == 1)
+        catch (FormatException)
         {
-            ((Action<string>)callback)(args[0]);
-        }
-        else if (callback is Action && args.Count == 0)
-        {
-            ((Action)callback)();
-        }
-        else if (callback is Action<int> && args.Count == 1 && int.TryParse(args[0], out int intValue))
-        {
-            ((Action<int>)callback)(intValue);
-        }
-        else if (callback is Action<bool> && args.Count == 1 && TryParseBool(args[0], out bool boolValue))
-        {
-            ((Action<bool>)callback)(boolValue);
-        }
-        else
-        {
-            Print("Bad arguments for " + name + ": " + command.description);
+            // A command that reads its own arguments refuses those that do not fit by throwing.
+            Print(badArguments);
         }
     }
 

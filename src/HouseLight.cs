@@ -7,8 +7,25 @@ public class HouseLight : MonoBehaviour
 {
     public HouseManager.LightType lightType;
 
+    float startIntensity;
+
+    void Awake()
+    {
+        startIntensity = GetLight().intensity;
+    }
+
     public Light GetLight()
     {
         return GetComponent<Light>();
+    }
+
+    /// <summary>
+    /// Switches the light; switched on, it is back at the intensity it started with.
+    /// </summary>
+    public void SetLight(bool on)
+    {
+        GetLight().enabled = on;
+        if (on)
+            GetLight().intensity = startIntensity;
     }
 }

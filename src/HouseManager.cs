@@ -48,7 +48,7 @@ public class HouseManager : UnityEngine.MonoBehaviour
         foreach (HouseLight houseLight in Object.FindObjectsOfType<HouseLight>())
         {
             if (houseLight.lightType == lightType)
-                houseLight.GetLight().enabled = on;
+                houseLight.SetLight(on);
         }
     }
 

@@ -7,14 +7,10 @@ using UnityEngine;
 public class InteractableConditions
 {
     public bool requireTattletail;
-    public bool requireFlashlight;
 
     public bool CheckConditions()
     {
         if (requireTattletail && (RM.tattletail == null || !RM.tattletail.GetIsCarrying()))
-            return false;
-
-        if (requireFlashlight && (RM.flashlight == null || !RM.flashlight.GetIsCarrying()))
             return false;
 
         return true;

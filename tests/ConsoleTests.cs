@@ -65,6 +65,8 @@ public class ConsoleTests : TestWorld
         Assert.Equal(3, GS.screenshotUpscale);
         Do("type screenshotupscale three");
         Assert.True(OnScreen("Bad arguments for screenshotupscale"));
+        Do("type timescale abc");
+        Assert.True(OnScreen("Bad arguments for timescale"));
         Do("type screenshotmode 1");
         Assert.True(GS.screenshotMode);
         Do("type screenshotmode yes");

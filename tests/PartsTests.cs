@@ -6,18 +6,24 @@ using Xunit;
 public class PartsTests : TestWorld
 {
     [Fact]
-    public void RecolorTurnsThePetAndItsFurToTheStoredColourThenToAnother()
+    public void RecolorFromTheConsoleTurnsThePetAndItsFurToTheStoredColourThenToAnotherAndRefusesWhatDoesNotExist()
     {
         PlayLevel(LevelEnum._1_ANightToRemember);
         GameObject pet = GameObject.Find("Friend");
         Renderer flesh = pet.GetComponentInChildren<SkinnedMeshRenderer>();
         FurShaderControllerV1 fur = pet.GetComponentInChildren<FurShaderControllerV1>();
-        RM.recolorManager.RecolorObject(pet, RecolorType.STORED_COLOR);
+        Console("recolor Friend STORED_COLOR");
         Assert.Equal("TattletailFurYellow", flesh.sharedMaterial.name);
         Assert.Same(flesh.sharedMaterial, fur.FurMaterial);
-        RM.recolorManager.RecolorObject(pet, RecolorType.TEAL);
+        Do("press BackQuote+Equals", "press Tab", "type recolor Friend teal");
         Assert.Equal("TattletailFurTeal", fur.FurMaterial.name);
         Assert.Same(flesh.sharedMaterial, fur.FurMaterial);
+        foreach (string bad in new[] { "recolor Friend PINK", "recolor Friend 7", "recolor Nobody TEAL", "recolor Friend" })
+        {
+            Do("type help", "type " + bad);
+            Assert.True(OnScreen("Bad arguments for recolor"), bad);
+        }
+        Assert.Equal("TattletailFurTeal", fur.FurMaterial.name);
     }
 
     [Fact]

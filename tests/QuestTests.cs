@@ -180,6 +180,8 @@ public class QuestTests : TestWorld
         Assert.False(InHouse("SeanceLight").activeSelf);
         Assert.False(InHouse("VHSTape").activeSelf);
         Assert.True(WaitFor("Bedtime", 6f));
+        // The house lights come back at the intensity they started with.
+        Assert.Equal(new[] { 1.5f, 1.5f }, new[] { Find<Light>("Light_Foyer").intensity, Find<Light>("Light_BasementMainRoom").intensity });
     }
 
     [Fact]
