@@ -80,8 +80,8 @@ static class Build
         {
             a.flesh = Add<SkinnedMeshRenderer>(Obj("Flesh", model.transform), r =>
             {
-                r.sharedMaterial = new Material("TattletailFur");
-                r.sharedMesh = new Mesh { name = "TattletailBody" };
+                r.sharedMaterial = new Material("PetFur");
+                r.sharedMesh = new Mesh { name = "PetBody" };
             });
             Add<FurShaderControllerV1>(a.flesh.gameObject, f =>
             {

@@ -193,8 +193,8 @@ static class House
 
     static void Pickups()
     {
-        GameObject pet = QuestItem("Tattletail", new Vector3(1.5f, 0.8f, 3f), QuestType.BOX_TATTLETAIL, null,
-            "Open your present", "Take Tattletail out of the box", "Pick Up", Actions.PickUpTattletail, Actions.CompleteQuest).gameObject;
+        GameObject pet = QuestItem("Pet", new Vector3(1.5f, 0.8f, 3f), QuestType.BOX_TATTLETAIL, null,
+            "Open your present", "Take the pet out of the box", "Pick Up", Actions.PickUpTattletail, Actions.CompleteQuest).gameObject;
         PetModel(pet.transform);
         QuestItem("Flashlight", new Vector3(-1.5f, 0.8f, 3f), QuestType.GRAB_FLASHLIGHT, "Flashlight",
             "Find a light", "Pick up the flashlight", "Pick Up", Actions.PickUpFlashlight, Actions.CompleteQuest);
@@ -219,11 +219,11 @@ static class House
     static void CareStations()
     {
         QuestItem("FoodBag", new Vector3(4.5f, 0.9f, 6f), QuestType.FEED_TATTLETAIL, "Kitchen",
-            "Tattletail is hungry", "Feed him from the food bag", "Feed", Actions.FeedTattletail, Actions.CompleteQuest).conditions.requireTattletail = true;
+            "The pet is hungry", "Feed him from the food bag", "Feed", Actions.FeedTattletail, Actions.CompleteQuest).conditions.requireTattletail = true;
         QuestItem("BrushKit", new Vector3(4.5f, 0.9f, 9f), QuestType.GROOM_TATTLETAIL, "Kitchen",
-            "Tattletail is dirty", "Brush him", "Groom", Actions.GroomTattletail, Actions.CompleteQuest).conditions.requireTattletail = true;
+            "The pet is dirty", "Brush him", "Groom", Actions.GroomTattletail, Actions.CompleteQuest).conditions.requireTattletail = true;
         QuestItem("Batteries", new Vector3(-4.5f, 0.9f, 6f), QuestType.CHARGE_TATTLETAIL, "Charger",
-            "Tattletail is tired", "Charge him", "Charge", Actions.ChargeTattletail, Actions.CompleteQuest).conditions.requireTattletail = true;
+            "The pet is tired", "Charge him", "Charge", Actions.ChargeTattletail, Actions.CompleteQuest).conditions.requireTattletail = true;
 
         void Station(string name, Vector3 position, string actionText, Actions action)
         {
@@ -447,12 +447,12 @@ static class House
 
     static void Recolor()
     {
-        var fur = new Material("TattletailFur");
+        var fur = new Material("PetFur");
         Add<RecolorManager>(Obj("RecolorManager", root), r =>
         {
             r.storedColor = RecolorType.YELLOW;
-            r.recolorInfo.Add(new RecolorData { colorType = RecolorType.YELLOW, originalMaterial = fur, originalString = "TattletailFur", newMaterial = new Material("TattletailFurYellow") });
-            r.recolorInfo.Add(new RecolorData { colorType = RecolorType.TEAL, originalMaterial = fur, originalString = "TattletailFur", newMaterial = new Material("TattletailFurTeal") });
+            r.recolorInfo.Add(new RecolorData { colorType = RecolorType.YELLOW, originalMaterial = fur, originalString = "PetFur", newMaterial = new Material("PetFurYellow") });
+            r.recolorInfo.Add(new RecolorData { colorType = RecolorType.TEAL, originalMaterial = fur, originalString = "PetFur", newMaterial = new Material("PetFurTeal") });
         });
     }
 }

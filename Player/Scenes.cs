@@ -128,8 +128,8 @@ static class Scenes
         {
             h.questText = Label("QuestText", hudObject.transform, "");
             h.hintText = Label("HintText", hudObject.transform, "");
-            h.tattletailStatsHolder = Obj("TattletailStats", hudObject.transform);
-            h.tattletailStatsText = Text("TattletailStatsText", h.tattletailStatsHolder.transform, "");
+            h.tattletailStatsHolder = Obj("PetStats", hudObject.transform);
+            h.tattletailStatsText = Text("PetStatsText", h.tattletailStatsHolder.transform, "");
             h.holdBar = Add<Image>(Obj("HoldBar", hudObject.transform));
             h.noiseIndicator = Add<CanvasGroup>(Obj("NoiseIndicator", hudObject.transform));
         });
@@ -148,12 +148,12 @@ static class Scenes
             f.buzzClip = Clip("flashlight_buzz", 1f);
         });
 
-        GameObject pet = Obj("CarriedTattletail");
+        GameObject pet = Obj("CarriedPet");
         PetModel(pet.transform);
         Add<TattletailController>(player, t =>
         {
             t.tattletail = pet;
-            t.tattletailTemplate = Obj("TattletailHand", cam.transform, -0.3f, -0.35f, 0.6f).transform;
+            t.tattletailTemplate = Obj("PetHand", cam.transform, -0.3f, -0.35f, 0.6f).transform;
             t.shakeDist = 0.02f;
             t.shakeOmega = 40f;
         });

@@ -41,13 +41,13 @@ public static class GS
         GameConsole.AddCallback("screenshotupscale", (int val) => screenshotUpscale = val, "Set the screenshot upscale factor.");
         GameConsole.AddCallback("timescale", (string val) => TimeManager.SetTimeScale(float.Parse(val, CultureInfo.InvariantCulture)), "Set the time scale.");
         GameConsole.AddCallback("maxlight", () => RM.flashlight.MaxLight(), "Fill the flashlight.");
-        GameConsole.AddCallback("maxallstats", () => RM.tattletail.GetNeeds().MaxAllStats(), "Fill all of Tattletail's needs.");
-        GameConsole.AddCallback("tankhunger", () => RM.tattletail.GetNeeds().TankHunger(), "Empty Tattletail's hunger.");
-        GameConsole.AddCallback("tankgrooming", () => RM.tattletail.GetNeeds().TankGrooming(), "Empty Tattletail's grooming.");
-        GameConsole.AddCallback("tankbattery", () => RM.tattletail.GetNeeds().TankBattery(), "Empty Tattletail's battery.");
-        GameConsole.AddCallback("setlowhunger", () => RM.tattletail.GetNeeds().SetLowHunger(), "Set Tattletail's hunger low.");
-        GameConsole.AddCallback("setlowgrooming", () => RM.tattletail.GetNeeds().SetLowGrooming(), "Set Tattletail's grooming low.");
-        GameConsole.AddCallback("setlowbattery", () => RM.tattletail.GetNeeds().SetLowBattery(), "Set Tattletail's battery low.");
+        GameConsole.AddCallback("maxallstats", () => RM.tattletail.GetNeeds().MaxAllStats(), "Fill all of the pet's needs.");
+        GameConsole.AddCallback("tankhunger", () => RM.tattletail.GetNeeds().TankHunger(), "Empty the pet's hunger.");
+        GameConsole.AddCallback("tankgrooming", () => RM.tattletail.GetNeeds().TankGrooming(), "Empty the pet's grooming.");
+        GameConsole.AddCallback("tankbattery", () => RM.tattletail.GetNeeds().TankBattery(), "Empty the pet's battery.");
+        GameConsole.AddCallback("setlowhunger", () => RM.tattletail.GetNeeds().SetLowHunger(), "Set the pet's hunger low.");
+        GameConsole.AddCallback("setlowgrooming", () => RM.tattletail.GetNeeds().SetLowGrooming(), "Set the pet's grooming low.");
+        GameConsole.AddCallback("setlowbattery", () => RM.tattletail.GetNeeds().SetLowBattery(), "Set the pet's battery low.");
         GameConsole.AddCallback("recolor", Recolor, "Recolor a named object: recolor NAME COLOR (" + string.Join(", ", Enum.GetNames(typeof(RecolorType))) + ").");
     }
 

@@ -9,7 +9,7 @@ public class InteractionTests : TestWorld
     public void TheCrosshairShowsThePromptAndAPressOrAFullHoldCompletesIt()
     {
         PlayLevel(LevelEnum._1_ANightToRemember);
-        Do("walkto Tattletail");
+        Do("walkto Pet");
         Assert.True(OnScreen("[Pick Up]"));
         Do("press Interact");
         Assert.True(RM.tattletail.GetIsCarrying());

@@ -9,7 +9,7 @@ public class JumpscareTests : EnemyWorld
     public void TouchingHerPlaysTheJumpscareThenTheLevelResumesFromItsCheckpoint()
     {
         Start(LevelEnum._2_MinorMischief, true);
-        Assert.True(OnScreen("Tattletail is dirty"));
+        Assert.True(OnScreen("The pet is dirty"));
         Console("movetonode 2");
         Do("face PatrolNode_2", "axis Vertical 1 1.2");
         Assert.True(Scare);
@@ -21,7 +21,7 @@ public class JumpscareTests : EnemyWorld
         Assert.False(Scare);
         Assert.Equal(LevelEnum._2_MinorMischief, GD.currentLevel);
         // The quests up to the checkpoint's are done, and the player is on its spawn.
-        Assert.True(OnScreen("Tattletail is tired"));
+        Assert.True(OnScreen("The pet is tired"));
         Assert.Equal(Find<PlayerSpawn>("PlayerSpawn_Kitchen").GetPosition(), RM.fpsController.transform.position);
         Assert.True(RM.flashlight.GetIsCarrying());
         Do("axis Vertical 1 0.2");
@@ -40,7 +40,7 @@ public class JumpscareTests : EnemyWorld
         Do("wait 3");
         Assert.False(Scare);
         Assert.True(GS.acceptInput);
-        Assert.True(OnScreen("Tattletail is dirty"));
+        Assert.True(OnScreen("The pet is dirty"));
         Console("togglejumpscare off", "movetonode 2");
         Do("face PatrolNode_2", "axis Vertical 1 1.5");
         Assert.Contains("JUMPSCARE!", Output);

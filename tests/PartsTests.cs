@@ -13,17 +13,17 @@ public class PartsTests : TestWorld
         Renderer flesh = pet.GetComponentInChildren<SkinnedMeshRenderer>();
         FurShaderControllerV1 fur = pet.GetComponentInChildren<FurShaderControllerV1>();
         Console("recolor Friend STORED_COLOR");
-        Assert.Equal("TattletailFurYellow", flesh.sharedMaterial.name);
+        Assert.Equal("PetFurYellow", flesh.sharedMaterial.name);
         Assert.Same(flesh.sharedMaterial, fur.FurMaterial);
         Do("press BackQuote+Equals", "press Tab", "type recolor Friend teal");
-        Assert.Equal("TattletailFurTeal", fur.FurMaterial.name);
+        Assert.Equal("PetFurTeal", fur.FurMaterial.name);
         Assert.Same(flesh.sharedMaterial, fur.FurMaterial);
         foreach (string bad in new[] { "recolor Friend PINK", "recolor Friend 7", "recolor Nobody TEAL", "recolor Friend" })
         {
             Do("type help", "type " + bad);
             Assert.True(OnScreen("Bad arguments for recolor"), bad);
         }
-        Assert.Equal("TattletailFurTeal", fur.FurMaterial.name);
+        Assert.Equal("PetFurTeal", fur.FurMaterial.name);
     }
 
     [Fact]

@@ -42,7 +42,7 @@ public class PetTests : TestWorld
     {
         PlayLevel(LevelEnum._1_ANightToRemember);
         Assert.False(OnScreen("Hunger"));
-        Do("walkto Tattletail", "press Interact");
+        Do("walkto Pet", "press Interact");
         Assert.True(OnScreen("Hunger 100%  Grooming 100%  Battery 100%"));
         Do("wait 2", "walkto Flashlight", "press Interact");
         Console("tankhunger");

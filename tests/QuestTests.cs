@@ -47,7 +47,7 @@ public class QuestTests : TestWorld
     {
         PlayLevel(LevelEnum._1_ANightToRemember);
         Assert.True(OnScreen("Open your present"));
-        Do("walkto Tattletail", "press Interact");
+        Do("walkto Pet", "press Interact");
         Assert.False(OnScreen("Open your present"));
         Assert.Equal(0.25f, RM.questOrder.GetTotalCompletionPercentage());
         Do("wait 0.9");
@@ -55,7 +55,7 @@ public class QuestTests : TestWorld
         Do("wait 0.2");
         Assert.True(OnScreen("Find a light"));
         Do("walkto Flashlight", "press Interact", "wait 2.1");
-        Assert.True(OnScreen("Tattletail is hungry"));
+        Assert.True(OnScreen("The pet is hungry"));
     }
 
     [Fact]
@@ -64,7 +64,7 @@ public class QuestTests : TestWorld
         Level(LevelEnum._8_Christmas);
         Do("walkto FoodBag", "press Interact", "wait 10");
         Assert.False(RM.questOrder.IsQuestActive());
-        Assert.False(OnScreen("Tattletail is hungry"));
+        Assert.False(OnScreen("The pet is hungry"));
         Assert.True(WaitFor("Christmas morning", 60f));
         Assert.True(RM.questOrder.IsFinalQuestActive());
     }
@@ -88,7 +88,7 @@ public class QuestTests : TestWorld
         Assert.Equal(Interactable.State.Hidden, other.GetComponent<Interactable>().currentState);
         // The alternative stays in the pool for the next step of its type; the done one leaves it.
         Do("wait 3");
-        Assert.True(OnScreen("Tattletail is hungry"));
+        Assert.True(OnScreen("The pet is hungry"));
         Assert.False(bag.activeSelf);
         Do("walkto OtherBag", "press Interact", "wait 3");
         Assert.True(OnScreen("Bedtime"));

@@ -144,7 +144,7 @@ public class ScreenTests : TestWorld
     {
         Carry();
         Assert.Contains("sound radio_music, volume 1.00 at Radio", Printed("look"));
-        Assert.Contains("drawn: 8 meshes of TattletailFur", Printed("look CarriedTattletail"));
+        Assert.Contains("drawn: 8 meshes of PetFur", Printed("look CarriedPet"));
         Assert.Contains("light off", Printed("look Light_BasementSteps"));
         Do("walkto BasementAmbience");
         Assert.Contains("BasementDoor: active, rotation (-0.00, 90.00, 0.00)", Printed("look BasementDoor"));

@@ -91,7 +91,7 @@ public abstract class TestWorld : IDisposable
     }
 
     /// <summary>Walks to the pet and the flashlight and picks both up.</summary>
-    protected static readonly string[] PetAndLight = { "walkto Tattletail", "press Interact", "wait 2", "walkto Flashlight", "press Interact" };
+    protected static readonly string[] PetAndLight = { "walkto Pet", "press Interact", "wait 2", "walkto Flashlight", "press Interact" };
 
     /// <summary>Plays the level and picks up the pet and the flashlight.</summary>
     protected static void Carry(LevelEnum level = LevelEnum._1_ANightToRemember)

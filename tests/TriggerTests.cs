@@ -22,7 +22,7 @@ public class TriggerTests : TestWorld
         Do("walkto BasementStairsTrigger");
         Assert.False(InHouse("StairsLamp").activeSelf);
         Assert.True(InHouse("BasementStairsTrigger").activeSelf);
-        Do("walkto Tattletail", "press Interact", "wait 3");
+        Do("walkto Pet", "press Interact", "wait 3");
         RM.tattletail.GetNeeds().SetLowBattery();
         Do("walkto BasementStairsTrigger");
         Assert.True(StairsRan());
@@ -38,7 +38,7 @@ public class TriggerTests : TestWorld
     public void AManualRunFromACheckpointSkipsSoundsLinesAndHintsAndNeverRemovesTheTrigger()
     {
         PlayLevel(LevelEnum._1_ANightToRemember);
-        Do("walkto Tattletail", "press Interact", "wait 3");
+        Do("walkto Pet", "press Interact", "wait 3");
         RM.tattletail.GetNeeds().SetLowBattery();
         Find<Trigger>("BasementStairsTrigger").ManualTrigger(true);
         Assert.True(StairsRan());
