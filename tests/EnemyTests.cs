@@ -137,9 +137,10 @@ public class EnemyTests : EnemyWorld
         Console("quickmama off");
         Until(() => State == MamaState.PATROL);
         // Checks at the end of the 10 s wait and every 3 s after, the fifth one certain.
-        float t = Until(() => State == MamaState.TRAVEL, 30f);
+        // Counted in whole frames, so the sum of frame times carries no rounding.
+        float t = Mathf.RoundToInt(Until(() => State == MamaState.TRAVEL, 30f) * 60f) / 60f;
         Assert.InRange(t, 9.9f, 22.3f);
-        Assert.InRange((t - 9.99f) % 3f, 0f, 0.31f);
+        Assert.InRange((t - 10f) % 3f, 0f, 0.3f);
         Assert.Equal("DebugInvisibleMat", Marker("PatrolNode_4").material.name);
         Console("nodedebugvis off");
         Assert.Null(Marker("PatrolNode_4"));
