@@ -333,7 +333,6 @@ static class House
     static Candle NewCandle(string name, Transform parent, float x, float z, bool on)
     {
         GameObject go = Obj(name, parent, x, -2.8f, z);
-        Add<CandleFlicker>(Add<Light>(Obj("Glow", go.transform, 0f, 0.2f, 0f), l => l.range = 2f).gameObject);
         return Add<Candle>(go, c =>
         {
             c.candleRenderer = Add<MeshRenderer>(go, r => r.sharedMaterial = new Material("CandleWax"));
@@ -364,7 +363,8 @@ static class House
             s.overrideSoundCarryDist = true;
         });
         GameObject seanceLight = Obj("SeanceLight", room, 10f, -1.5f, 9f);
-        Add<Light>(seanceLight, l => l.color = Color.red);
+        Add<Light>(seanceLight, l => { l.color = Color.red; l.range = 2f; });
+        Add<CandleFlicker>(seanceLight);
         GameObject presents = Obj("Presents", room, 10f, -2.8f, 9f);
         presents.SetActive(false);
 

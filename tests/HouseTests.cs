@@ -149,7 +149,7 @@ public class HouseTests : TestWorld
         Assert.False(lit.flameParticles.isPlaying);
         Assert.Equal(Color.black, lit.candleRenderer.materials[0].GetColor("_EmissionColor"));
 
-        Light glow = lit.GetComponentInChildren<Light>();
+        Light glow = Find<Light>("SeanceLight");
         float low = 2f, high = 0f;
         for (int i = 0; i < 600; i++, Frames(1))
         {
