@@ -72,6 +72,9 @@ static class Build
         return Add<ParticleSystem>(Obj(name, parent));
     }
 
+    /// <summary>The fur that every model of the pet wears, and that recolouring to ORIGINAL gives back.</summary>
+    public static readonly Material PetFur = new Material("PetFur");
+
     /// <summary>The pet's model with the parts its animator moves.</summary>
     public static TattletailAnimator PetModel(Transform parent)
     {
@@ -80,7 +83,7 @@ static class Build
         {
             a.flesh = Add<SkinnedMeshRenderer>(Obj("Flesh", model.transform), r =>
             {
-                r.sharedMaterial = new Material("PetFur");
+                r.sharedMaterial = PetFur;
                 r.sharedMesh = new Mesh { name = "PetBody" };
             });
             Add<FurShaderControllerV1>(a.flesh.gameObject, f =>

@@ -447,12 +447,12 @@ static class House
 
     static void Recolor()
     {
-        var fur = new Material("PetFur");
         Add<RecolorManager>(Obj("RecolorManager", root), r =>
         {
             r.storedColor = RecolorType.YELLOW;
-            r.recolorInfo.Add(new RecolorData { colorType = RecolorType.YELLOW, originalMaterial = fur, originalString = "PetFur", newMaterial = new Material("PetFurYellow") });
-            r.recolorInfo.Add(new RecolorData { colorType = RecolorType.TEAL, originalMaterial = fur, originalString = "PetFur", newMaterial = new Material("PetFurTeal") });
+            r.recolorInfo.Add(new RecolorData { colorType = RecolorType.YELLOW, originalMaterial = PetFur, originalString = "PetFur", newMaterial = new Material("PetFurYellow") });
+            r.recolorInfo.Add(new RecolorData { colorType = RecolorType.TEAL, originalMaterial = PetFur, originalString = "PetFur", newMaterial = new Material("PetFurTeal") });
+            r.recolorInfo.Add(new RecolorData { colorType = RecolorType.ORIGINAL, originalMaterial = PetFur, originalString = "PetFur", newMaterial = PetFur });
         });
     }
 }

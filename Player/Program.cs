@@ -283,7 +283,7 @@ static class Program
         foreach (Transform part in parts)
         {
             var lines = new List<string>();
-            if (part.GetComponent<Light>() is Light l) lines.Add("light " + (l.enabled && part.gameObject.activeInHierarchy ? "on" : "off") + ", intensity " + l.intensity.ToString("F2"));
+            if (part.GetComponent<Light>() is Light l) lines.Add("light " + (l.enabled && part.gameObject.activeInHierarchy ? "on" : "off") + ", intensity " + l.intensity.ToString("F2") + ", range " + l.range.ToString("F2"));
             if (part.GetComponent<Renderer>() is Renderer r)
                 lines.Add((r.enabled ? "materials " : "hidden materials ") + string.Join("; ", r.sharedMaterials.Where(m => m != null)
                     .Select(m => string.Join(" ", new[] { m.name }.Concat(m.properties.Select(p => p.Key + " " + p.Value))))));

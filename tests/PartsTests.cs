@@ -6,12 +6,13 @@ using Xunit;
 public class PartsTests : TestWorld
 {
     [Fact]
-    public void RecolorFromTheConsoleTurnsThePetAndItsFurToTheStoredColourThenToAnotherAndRefusesWhatDoesNotExist()
+    public void RecolorFromTheConsoleTurnsThePetAndItsFurToTheStoredColourThenToAnotherThenBackAndRefusesWhatDoesNotExist()
     {
         PlayLevel(LevelEnum._1_ANightToRemember);
         GameObject pet = GameObject.Find("Friend");
         Renderer flesh = pet.GetComponentInChildren<SkinnedMeshRenderer>();
         FurShaderControllerV1 fur = pet.GetComponentInChildren<FurShaderControllerV1>();
+        Material own = flesh.sharedMaterial;
         Console("recolor Friend STORED_COLOR");
         Assert.Equal("PetFurYellow", flesh.sharedMaterial.name);
         Assert.Same(flesh.sharedMaterial, fur.FurMaterial);
@@ -24,6 +25,9 @@ public class PartsTests : TestWorld
             Assert.True(OnScreen("Bad arguments for recolor"), bad);
         }
         Assert.Equal("PetFurTeal", fur.FurMaterial.name);
+        Console("recolor Friend ORIGINAL");
+        Assert.Same(own, flesh.sharedMaterial);
+        Assert.Same(own, fur.FurMaterial);
     }
 
     [Fact]
@@ -61,7 +65,7 @@ public class PartsTests : TestWorld
         for (int frame = 0; frame < 120; frame++)
         {
             Frames(1);
-            List<MaterialPropertyBlock> shells = Graphics.calls.Where(c => c.material == fur.FurMaterial).Select(c => c.properties).ToList();
+            List<MaterialPropertyBlock> shells = Graphics.calls.Where(c => c.material == fur.FurMaterial && c.position == fur.transform.position).Select(c => c.properties).ToList();
             Assert.Equal(fur.Layers, shells.Count);
             for (int i = 0; i < shells.Count; i++)
             {
@@ -78,7 +82,7 @@ public class PartsTests : TestWorld
         Assert.InRange(wind, 0.001f, fur.WindStrength);
         fur.Layers = -2;
         Frames(1);
-        Assert.DoesNotContain(Graphics.calls, c => c.material == fur.FurMaterial);
+        Assert.DoesNotContain(Graphics.calls, c => c.material == fur.FurMaterial && c.position == fur.transform.position);
     }
 
     [Fact]
