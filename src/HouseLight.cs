@@ -24,8 +24,9 @@ public class HouseLight : MonoBehaviour
     /// </summary>
     public void SetLight(bool on)
     {
-        GetLight().enabled = on;
+        Light light = GetLight();
+        light.enabled = on;
         if (on)
-            GetLight().intensity = startIntensity;
+            light.intensity = startIntensity;
     }
 }
