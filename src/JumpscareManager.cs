@@ -60,6 +60,7 @@ public class JumpscareManager : MonoBehaviour
         jumpScare = null;
         _audioListener.enabled = false;
         GS.acceptInput = true;
+        GS.activePlayer = true;
         if (RM.fpsController){
             RM.fpsController.SetPlayerActive(true);
             Camera.main.GetComponent<AudioListener>().enabled = true;

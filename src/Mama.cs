@@ -73,14 +73,15 @@ public class Mama : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The wait is shortened while the manager is on alert. While she is seen and the flashlight is
-	/// near her, she may move even though the node is visible. Seen without the flashlight, she
-	/// never moves. Unseen, she moves only once the node has been invisible long enough.
+	/// The wait is shortened while the manager is on alert or her node is interesting. While she is
+	/// seen and the flashlight is near her, she may move even though the node is visible. Seen
+	/// without the flashlight, she never moves. Unseen, she moves only once the node has been
+	/// invisible long enough.
 	/// </summary>
 	public bool ShouldMoveToNewNode()
 	{
 		var timeToMove = minimumNodePatrolTime;
-		if (RM.mamaManager.IsOnAlert())
+		if (RM.mamaManager.IsOnAlert() || currentPatrolNode.IsInteresting())
 		{
 			timeToMove = minimumInterestingNodePatrolTime;
 		}

@@ -349,6 +349,8 @@ public class PatrolNode : MonoBehaviour
 		// After the call above this never returns early, so each call replaces the debug model.
 		if (DebugMamaVisible()) return;
 
+		// The copy registers itself as the model manager on waking, so the one before is put back.
+		var modelManager = RM.modelManager;
 		var rmObject = (GameObject)Instantiate(Resources.Load("Managers/ModelManager"));
 		debugMama = (GameObject)Instantiate(rmObject.GetComponent<ModelManager>().mamaModel);
 		debugMama.transform.SetParent(transform);
@@ -356,6 +358,7 @@ public class PatrolNode : MonoBehaviour
 		debugMama.transform.localRotation = Quaternion.identity;
 		// The manager prefab instance is needed only to reach the model reference.
 		DestroyImmediate(rmObject);
+		RM.modelManager = modelManager;
 	}
 
 	public void HideDebugMama()

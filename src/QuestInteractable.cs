@@ -82,8 +82,9 @@ public class QuestInteractable : QuestBase
         }
         else
         {
-          // GetComponentInChildren also searches this object itself.
-          nextInteractable = nextInteractable.GetComponentInChildren<Interactable>(); //Lastly, check to see if something was set active.
+          // GetComponentsInChildren also lists this object itself, which is passed over.
+          Interactable currentInteractable = nextInteractable;
+          nextInteractable = System.Array.Find(currentInteractable.GetComponentsInChildren<Interactable>(), i => i != currentInteractable); //Lastly, check to see if something was set active.
 
           if (nextInteractable == null)
           {

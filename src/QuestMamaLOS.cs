@@ -94,6 +94,12 @@ public class QuestMamaLOS : QuestBase
 
       AudioController.Play("mama_run", gameObject.transform.position);
       RM.questOrder.CompleteCurrentQuest(gameObject);
+
+      RM.flashlight.UnfreezeCharge();
+      if (stopMusic)
+      {
+        AudioController.StopMusic();
+      }
     }
   }
 

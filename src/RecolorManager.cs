@@ -59,7 +59,9 @@ public class RecolorManager : MonoBehaviour
     Material FindMatchingMat(RecolorType colorType, string matName) {
         string key = FindMatchingStringKey(matName);
         if(key == string.Empty) return null;
-        return replacementStringDict[colorType][key];
+        // A key set for another color type only leaves this name unmatched.
+        Material mat;
+        return replacementStringDict[colorType].TryGetValue(key, out mat) ? mat : null;
     }
 
     /// <summary>

@@ -69,9 +69,9 @@ public class Setup : MonoBehaviour
       {
         if (Input.GetKeyDown(KeyCode.F5) && !GameConsole.GetIsConsoleOpen())
         {
-          // File name combines the current UTC time, level and a running count, so names differ
-          // within one run.
-          string screenshotFileName = System.DateTime.UtcNow.ToLongTimeString() + GD.currentLevel.ToString() + "_" + GS.screenshotCount + ".png";
+          // File name combines the current UTC time (without colons, which file names may not
+          // hold), level and a running count, so names differ within one run.
+          string screenshotFileName = System.DateTime.UtcNow.ToString("HH-mm-ss") + GD.currentLevel.ToString() + "_" + GS.screenshotCount + ".png";
           GS.screenshotCount++;
           Debug.Log("Saved screenshot: " + screenshotFileName);
           Application.CaptureScreenshot(screenshotFileName, GS.screenshotUpscale);

@@ -19,6 +19,7 @@ public class StandaloneSound : MonoBehaviour {
     bool originalOverrideAudio;
     float originalMaxDist;
     float originalSpacialBlend;
+    bool soundOverridden;
 
     bool isDelaying;
 
@@ -101,16 +102,27 @@ public class StandaloneSound : MonoBehaviour {
         item.audioSource_MaxDistance = newSoundCarryDist;
         // Full spatial blend makes the new carry distance take effect.
         item.spatialBlend = 1f;
+        soundOverridden = true;
     }
 
+    /// <summary>
+    /// Undoes only an override that SetupSound made, and only once.
+    /// </summary>
     void RestoreSound()
     {
-        if (!overrideSoundCarryDist)
+        if (!soundOverridden)
             return;
+        soundOverridden = false;
 
         AudioItem item = AudioController.GetAudioItem(soundName);
         item.overrideAudioSourceSettings = originalOverrideAudio;
         item.audioSource_MaxDistance = originalMaxDist;
         item.spatialBlend = originalSpacialBlend;
+    }
+
+    // An endless or cancelled sound gives the shared audio item back when it goes.
+    void OnDestroy()
+    {
+        RestoreSound();
     }
 }

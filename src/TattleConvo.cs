@@ -22,7 +22,7 @@ public class TattleConvo : MonoBehaviour {
         if (!SingletonMonoBehaviour<AudioController>.DoesInstanceExist())
             return;
 
-        // A clip that is not playing, including one still in its delay, moves the talk on.
+        // A clip still in its delay counts as playing, so only a finished one moves the talk on.
         if(currentIndex < 0 || !AudioController.IsPlaying(baseName + audioClips[currentIndex]))
         {
             AdvanceConvo();

@@ -326,8 +326,10 @@ public class TattletailAnimator : MonoBehaviour
         float maxTime = Utils.RandomFromRange(eyeCloseTime);
         float timer = maxTime;
 
-        float startingLeftEyelidRotation = eyelidLeft.transform.localRotation.x;
-        float startingRightEyelidRotation = eyelidRight.transform.localRotation.x;
+        // The start is the pose's angle in degrees, read from -180 to 180 so that a lid at a
+        // negative angle ramps the short way.
+        float startingLeftEyelidRotation = Mathf.DeltaAngle(0f, eyelidLeft.transform.localEulerAngles.x);
+        float startingRightEyelidRotation = Mathf.DeltaAngle(0f, eyelidRight.transform.localEulerAngles.x);
         // The random offset is picked once per blink and reused in both ramps. The lid opens from
         // the same pose it closed to, and the two lids differ slightly.
         float leftDegreeVariance = Utils.RandomFromRange(eyelidVariance);
@@ -395,8 +397,8 @@ public class TattletailAnimator : MonoBehaviour
         float maxTime = Utils.RandomFromRange(earMoveTime);
         float timer = maxTime;
 
-        float startingLeftEarRotation = earLeft.transform.localRotation.z;
-        float startingRightEyelidRotation = earRight.transform.localRotation.z;
+        float startingLeftEarRotation = Mathf.DeltaAngle(0f, earLeft.transform.localEulerAngles.z);
+        float startingRightEyelidRotation = Mathf.DeltaAngle(0f, earRight.transform.localEulerAngles.z);
         float leftDegreeVariance = Utils.RandomFromRange(earVariance);
         float rightDegreeVariance = Utils.RandomFromRange(earVariance);
 

@@ -6,6 +6,8 @@ public static class TorvaBexAudioClipUtil
     public static AudioSource PlayClipAtPoint(AudioClip clip, Vector3 point, float pitch = 1, bool looping = false, float volume = 1) {
         var audio = PlayClip(clip, pitch, looping, volume);
         if (audio != null) {
+            // Fully 3D, so the sound comes from the point.
+            audio.spatialBlend = 1f;
             audio.transform.position = point;
         }
         return audio;

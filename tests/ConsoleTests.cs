@@ -34,6 +34,7 @@ public class ConsoleTests : TestWorld
         Assert.False(GameConsole.GetIsConsoleOpen());
         Do("press F5", "press F5");
         Assert.Equal(2, Screenshots().Length);
+        Assert.All(Screenshots(), file => Assert.DoesNotContain(":", Path.GetFileName(file)));
     }
 
     [Fact]

@@ -117,6 +117,9 @@ public class EnemyTests : EnemyWorld
         Assert.Null(Her);
         Assert.InRange(Until(() => State == MamaState.PATROL), 1f, 2f);
         Assert.NotEqual("PatrolNode_3", Her.transform.parent.name);
+        // On an interesting node the wait is the shorter one.
+        Her.GetComponent<Mama>().currentPatrolNode.SetAsInteresting();
+        Assert.InRange(Until(() => State == MamaState.TRAVEL, 8f), 4.9f, 5.5f);
     }
 
     static Renderer Marker(string node)

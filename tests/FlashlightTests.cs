@@ -74,15 +74,19 @@ public class FlashlightTests : TestWorld
     }
 
     [Fact]
-    public void ComingFaceToFaceWithTheStatueKillsTheLightAndFreezesTheCharge()
+    public void ComingFaceToFaceWithTheStatueKillsTheLightAndCompletesItsQuestThenShakingChargesAgain()
     {
         Carry(LevelEnum._3_MamasBoy);
         Console("maxlight");
-        Do("wait 3", "walkto BasementAmbience", "wait 3", "walkto MamaStatue");
+        Do("wait 3", "walkto BasementAmbience", "wait 3");
+        RM.fpsController.TeleportPlayer(new Vector3(0f, 1.5f, 18f), Vector3.zero);
+        Frames(1);
         Assert.True(AudioController.IsPlaying("flashlight_die"));
         Assert.False(RM.flashlight.IsGlowing());
-        Do("press ShakeFlashlight", "wait 2");
-        Assert.False(RM.flashlight.IsGlowing());
+        Assert.Null(GameObject.Find("MamaStatue"));
+        Do("press ShakeFlashlight", "wait 0.5");
+        Assert.True(Charge() > 0f);
+        Do("wait 1.5");
         Assert.True(OnScreen("Bedtime"));
     }
 }

@@ -103,6 +103,16 @@ public class HouseTests : TestWorld
         Assert.True(sound == null);
         Assert.False(bark.overrideAudioSourceSettings);
         Assert.Equal(500f, bark.audioSource_MaxDistance);
+
+        // One made before the level is up plays nothing and so has nothing to restore.
+        GS.levelInitialized = false;
+        StandaloneSound early = new GameObject("EarlyBark").AddComponent<StandaloneSound>();
+        early.soundName = "tt_bark";
+        early.overrideSoundCarryDist = true;
+        GS.levelInitialized = true;
+        Frames(1);
+        Assert.True(early == null);
+        Assert.Equal(500f, bark.audioSource_MaxDistance);
     }
 
     [Fact]
@@ -126,6 +136,7 @@ public class HouseTests : TestWorld
         AudioClip clip = AudioClip.Create("drip", 500, 1, 1000, false);
         AudioSource drip = TorvaBexAudioClipUtil.PlayClipAtPoint(clip, new Vector3(1f, 2f, 3f));
         Assert.Equal(new Vector3(1f, 2f, 3f), drip.transform.position);
+        Assert.Equal(1f, drip.spatialBlend);
         Do("wait 0.4");
         Assert.True(drip.isPlaying);
         Do("wait 0.2");

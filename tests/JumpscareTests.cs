@@ -39,7 +39,7 @@ public class JumpscareTests : EnemyWorld
         Assert.Contains("Already playing jumpscare!", Output);
         Do("wait 3");
         Assert.False(Scare);
-        Assert.True(GS.acceptInput);
+        Assert.True(GS.acceptInput && GS.activePlayer);
         Assert.True(OnScreen("The pet is dirty"));
         Console("togglejumpscare off", "movetonode 2");
         Do("face PatrolNode_2", "axis Vertical 1 1.5");

@@ -49,10 +49,16 @@ public class PartsTests : TestWorld
         recolor.recolorInfo.Add(new RecolorData { colorType = RecolorType.TEAL, originalMaterial = own[0], originalString = "Shiny", newMaterial = plastic });
         recolor.recolorInfo.Add(new RecolorData { colorType = RecolorType.TEAL, originalMaterial = own[2], originalString = "Glitter", newMaterial = plastic });
         recolor.recolorInfo.Add(new RecolorData { colorType = RecolorType.TEAL, originalMaterial = new Material("Unused"), originalString = "Eyes", newMaterial = eyes });
+        Material steel = new Material("Steel");
+        recolor.recolorInfo.Add(new RecolorData { colorType = RecolorType.ORIGINAL, originalMaterial = new Material("Unused"), originalString = "Metal", newMaterial = steel });
         go.SetActive(true);
         recolor.RecolorObject(toy, RecolorType.STORED_COLOR);
         Assert.Equal(new[] { plastic, own[1], eyes }, body.sharedMaterials);
         Assert.StartsWith("Metal", bolt.sharedMaterial.name);
+        // A name keyed only for another colour is left as it is.
+        recolor.RecolorObject(toy, RecolorType.ORIGINAL);
+        Assert.Equal(new[] { plastic, own[1], eyes }, body.sharedMaterials);
+        Assert.Same(steel, bolt.sharedMaterial);
         Assert.Throws<KeyNotFoundException>(() => recolor.RecolorObject(toy, RecolorType.YELLOW));
     }
 

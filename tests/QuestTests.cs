@@ -113,6 +113,15 @@ public class QuestTests : TestWorld
         Assert.True(InHouse("ConvoSpeakers").activeSelf);
         Assert.False(InHouse("Friend").activeSelf);
         Assert.True(InHouse("HideEgg").activeSelf && InHouse("HideEggB").activeSelf);
+
+        // A step that completes nothing and shows nothing hands on to the interactable below it.
+        var chain = new GameObject("Chain");
+        chain.AddComponent<Interactable>().actions.interactActions = new[] { InteractableActions.Actions.GroomTattletail };
+        var step = new GameObject("Step");
+        step.transform.SetParent(chain.transform);
+        step.AddComponent<Interactable>().actions.interactActions = new[] { InteractableActions.Actions.CompleteQuest };
+        chain.AddComponent<QuestInteractable>().AutoComplete();
+        Assert.DoesNotContain("Could not find valid interactable", Output);
     }
 
     [Fact]
