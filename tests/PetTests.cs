@@ -223,10 +223,12 @@ public class PetTests : TestWorld
         Reached(15f, Peak(Macro.AdjustEars, anim.earLeft, 2));
         Pose(Macro.LookAround, -45f, 15f);
         Assert.InRange(Quaternion.Angle(anim.eyeLeft.localRotation, Quaternion.Euler(0f, 55f, 0f)), 0f, 15f);
-        // A blink starts from where the lids stand.
-        float lid = Angle(anim.eyelidLeft, 0);
+        // A blink or an ear move starts from where the part stands.
+        float lid = Angle(anim.eyelidLeft, 0), ear = Angle(anim.earLeft, 2);
         anim.PlayMacro(Macro.Blink);
         Near(lid, Angle(anim.eyelidLeft, 0), 1f);
+        anim.PlayMacro(Macro.AdjustEars);
+        Near(ear, Angle(anim.earLeft, 2), 1f);
         Pose(Macro.LookAroundScared, -79f, 15f);
         Pose(Macro.LookAroundSuspicious, 0f, 15f);
         Pose(Macro.TalkScared, -79f, 7.5f);
