@@ -134,7 +134,7 @@ public class TattletailController : MonoBehaviour
 		this.checkForSoundEnd = false;
 		// Take the callback and clear the field before replaying the queue, because RequestTalk
 		// refuses to start while talkCallback is set, and the callback itself may start new talk.
-		TattletailAnimator.MacroFinishedCallback macroFinishedCallback = this.talkCallback;
+		TattletailAnimator.MacroFinishedCallback callback = this.talkCallback;
 		this.talkCallback = null;
 		// Queued requests are served first in, first out, one per finished line; a request that
 		// still cannot play is re-queued only if mustPlay was set, and it is passed as false here
@@ -145,9 +145,9 @@ public class TattletailController : MonoBehaviour
 			this.talkRequestStack.RemoveAt(0);
 			this.RequestTalk(talkRequest.soundName, talkRequest.useSpecificMacro, talkRequest.macro, talkRequest.talkCallback, false);
 		}
-		if (macroFinishedCallback != null)
+		if (callback != null)
 		{
-			macroFinishedCallback();
+			callback();
 		}
 	}
 	public void GiveBackTalkingPermission()
@@ -171,7 +171,7 @@ public class TattletailController : MonoBehaviour
 		// While already talking, with no audio controller, no animator, or the toy put away, a
 		// request is dropped unless mustPlay is set, in which case it waits in the queue for
 		// CleanupSound.
-		if (this.isTalking || SingletonMonoBehaviour<AudioController>.DoesInstanceExist() == null || this.animator == null || !this.tattletail.gameObject.activeSelf)
+		if (this.isTalking || AudioController.DoesInstanceExist() == null || this.animator == null || !this.tattletail.activeSelf)
 		{
 			if (!mustPlay)
 			{
@@ -205,28 +205,28 @@ public class TattletailController : MonoBehaviour
 			{
 				this.startingPitch = 1f;
 			}
-			TattletailAnimator.Macro macro2 = macro;
+			TattletailAnimator.Macro talkMacro = macro;
 			if (!useSpecificMacro)
 			{
 				switch (this.currentEmotion)
 				{
 				case TattletailEmotion.HAPPY:
-					macro2 = TattletailAnimator.Macro.Talk;
+					talkMacro = TattletailAnimator.Macro.Talk;
 					break;
 				case TattletailEmotion.SCARED:
-					macro2 = TattletailAnimator.Macro.TalkScared;
+					talkMacro = TattletailAnimator.Macro.TalkScared;
 					break;
 				case TattletailEmotion.SCREAMING:
-					macro2 = TattletailAnimator.Macro.Scream;
+					talkMacro = TattletailAnimator.Macro.Scream;
 					break;
 				case TattletailEmotion.HUNGRY:
-					macro2 = TattletailAnimator.Macro.Talk;
+					talkMacro = TattletailAnimator.Macro.Talk;
 					break;
 				case TattletailEmotion.DIRTY:
-					macro2 = TattletailAnimator.Macro.Talk;
+					talkMacro = TattletailAnimator.Macro.Talk;
 					break;
 				case TattletailEmotion.LOW_BATTERY:
-					macro2 = TattletailAnimator.Macro.Talk;
+					talkMacro = TattletailAnimator.Macro.Talk;
 					break;
 				}
 			}
@@ -238,7 +238,7 @@ public class TattletailController : MonoBehaviour
 				return;
 			}
 			this.talkCallback = callback;
-			this.animator.PlayMacro(macro2, new TattletailAnimator.MacroFinishedCallback(this.OnTalkComplete));
+			this.animator.PlayMacro(talkMacro, this.OnTalkComplete);
 			return;
 		}
 	}
@@ -286,15 +286,15 @@ public class TattletailController : MonoBehaviour
 		}
 		// Entry handlers for HAPPY and SCARED receive the emotion being left, so HAPPY can laugh
 		// only when coming out of SCREAMING.
-		TattletailEmotion tattletailEmotion = this.currentEmotion;
+		TattletailEmotion previousEmotion = this.currentEmotion;
 		this.currentEmotion = newEmotion;
 		switch (this.currentEmotion)
 		{
 		case TattletailEmotion.HAPPY:
-			this.OnEnterHappy(tattletailEmotion);
+			this.OnEnterHappy(previousEmotion);
 			break;
 		case TattletailEmotion.SCARED:
-			this.OnEnterScared(tattletailEmotion);
+			this.OnEnterScared(previousEmotion);
 			break;
 		case TattletailEmotion.SCREAMING:
 			this.OnEnterScreaming();
@@ -449,7 +449,7 @@ public class TattletailController : MonoBehaviour
 			// whether the flashlight is above the scared threshold.
 			if ((this.currentEmotion == TattletailEmotion.LOW_BATTERY || this.currentEmotion == TattletailEmotion.HUNGRY || this.currentEmotion == TattletailEmotion.DIRTY) && !this.needs.IsBatteryDead() && !this.needs.IsHungry() && !this.needs.IsDirty())
 			{
-				if ((double)RM.flashlight.GetLightPercentage() > (double)this.scaredThreshold)
+				if (RM.flashlight.GetLightPercentage() > this.scaredThreshold)
 				{
 					this.screamingStartTimer = this.screamingStartMax;
 					this.SetEmotion(TattletailEmotion.HAPPY);
@@ -465,12 +465,12 @@ public class TattletailController : MonoBehaviour
 		this._currentShakeAmount = 0f;
 		if (this.currentEmoteTimer <= 0f && UnityEngine.Random.value < this.emoteChance)
 		{
-			float value = UnityEngine.Random.value;
-			if (value < 0.33f)
+			float roll = UnityEngine.Random.value;
+			if (roll < 0.33f)
 			{
 				this.RequestAnimation(TattletailAnimator.Macro.LookAround);
 			}
-			else if (value < 0.66f)
+			else if (roll < 0.66f)
 			{
 				this.RequestAnimation(TattletailAnimator.Macro.Blink);
 			}
@@ -480,7 +480,7 @@ public class TattletailController : MonoBehaviour
 			}
 		}
 		// Happy turns scared when the flashlight drops below 0.25 of its charge.
-		if ((double)RM.flashlight.GetLightPercentage() < (double)this.scaredThreshold)
+		if (RM.flashlight.GetLightPercentage() < this.scaredThreshold)
 		{
 			this.SetEmotion(TattletailEmotion.SCARED);
 		}
@@ -498,7 +498,7 @@ public class TattletailController : MonoBehaviour
 		{
 			this.RequestAnimation(TattletailAnimator.Macro.LookAroundScared);
 		}
-		if ((double)RM.flashlight.GetLightPercentage() > (double)this.scaredThreshold)
+		if (RM.flashlight.GetLightPercentage() > this.scaredThreshold)
 		{
 			this.screamingStartTimer = this.screamingStartMax;
 			this.SetEmotion(TattletailEmotion.HAPPY);
@@ -506,7 +506,7 @@ public class TattletailController : MonoBehaviour
 		}
 		// The scream countdown runs only while the flashlight is fully off; dim but nonzero light
 		// keeps the toy scared without ever screaming.
-		if ((double)RM.flashlight.GetLightPercentage() <= 0.0)
+		if (RM.flashlight.GetLightPercentage() <= 0f)
 		{
 			this.screamingStartTimer -= Time.deltaTime;
 			if (this.screamingStartTimer <= 0f)
@@ -520,12 +520,12 @@ public class TattletailController : MonoBehaviour
 		this._currentShakeAmount = 1f;
 		// Light above the threshold calms straight to happy; any light at all drops back to
 		// scared.
-		if ((double)RM.flashlight.GetLightPercentage() > (double)this.scaredThreshold)
+		if (RM.flashlight.GetLightPercentage() > this.scaredThreshold)
 		{
 			this.SetEmotion(TattletailEmotion.HAPPY);
 			return;
 		}
-		if ((double)RM.flashlight.GetLightPercentage() > 0.0)
+		if (RM.flashlight.GetLightPercentage() > 0f)
 		{
 			this.SetEmotion(TattletailEmotion.SCARED);
 			return;
@@ -645,29 +645,29 @@ public class TattletailController : MonoBehaviour
 			float battery = this.needs.GetBattery();
 			for (int i = 0; i < this.objs.Count; i++)
 			{
-				AudioSource component = this.objs[i].GetComponent<AudioSource>();
-				if (!(component == null))
+				AudioSource source = this.objs[i].GetComponent<AudioSource>();
+				if (source != null)
 				{
 					// Below 0.15 battery the pitch wanders randomly in steps of 0.025 between a
 					// floor and the starting pitch. The floor sinks linearly, for example 1 − 0.5
 					// × ((0.15 − 0.075) / 0.15) = 0.75 at battery 0.075 and 0.5 at empty.
 					if (battery <= this.batteryPitchAdjustStart)
 					{
-						float num = component.pitch;
-						float num2 = 1f - (1f - this.batteryPitchMin) * ((this.batteryPitchAdjustStart - battery) / this.batteryPitchAdjustStart);
+						float pitch = source.pitch;
+						float minPitch = 1f - (1f - this.batteryPitchMin) * ((this.batteryPitchAdjustStart - battery) / this.batteryPitchAdjustStart);
 						if (UnityEngine.Random.value > 0.5f)
 						{
-							num = Mathf.Max(num - this.pitchInc, num2);
+							pitch = Mathf.Max(pitch - this.pitchInc, minPitch);
 						}
 						else if (UnityEngine.Random.value > 0.5f)
 						{
-							num = Mathf.Min(num + this.pitchInc, this.startingPitch);
+							pitch = Mathf.Min(pitch + this.pitchInc, this.startingPitch);
 						}
-						component.pitch = num;
+						source.pitch = pitch;
 					}
 					else
 					{
-						component.pitch = this.startingPitch;
+						source.pitch = this.startingPitch;
 					}
 				}
 			}
@@ -677,7 +677,7 @@ public class TattletailController : MonoBehaviour
 	{
 		// The shake loop is restarted only when the shake level changes, so it is not replayed
 		// every frame; a level of zero leaves it stopped.
-		if (SingletonMonoBehaviour<AudioController>.DoesInstanceExist() != null && this._currentShakeAmount != this._lastShakeAmount)
+		if (AudioController.DoesInstanceExist() != null && this._currentShakeAmount != this._lastShakeAmount)
 		{
 			AudioController.Stop("tattle_shake");
 			if (this._currentShakeAmount > 0f)
@@ -690,15 +690,15 @@ public class TattletailController : MonoBehaviour
 	private void UpdateMovement(Transform target, float maxDist, float springAng, float springDamp)
 	{
 		this.positionSpring.TargetValue = target.position;
-		float num = Vector3.Distance(this.positionSpring.CurrentPos, target.position);
+		float distance = Vector3.Distance(this.positionSpring.CurrentPos, target.position);
 		// Pull the spring along so it never trails the target by more than maxDist, which keeps it
 		// from lagging far behind during fast player movement.
-		if (num > maxDist)
+		if (distance > maxDist)
 		{
-			Vector3 vector = target.position - this.positionSpring.CurrentPos;
-			vector = vector.normalized;
-			vector *= num - maxDist;
-			this.positionSpring.CurrentPos += vector;
+			Vector3 pull = target.position - this.positionSpring.CurrentPos;
+			pull = pull.normalized;
+			pull *= distance - maxDist;
+			this.positionSpring.CurrentPos += pull;
 		}
 		this.positionSpring.AngularFrequency = springAng;
 		this.positionSpring.DampingRatio = springDamp;

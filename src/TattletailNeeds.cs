@@ -37,7 +37,7 @@ public class TattletailNeeds : MonoBehaviour
 	}
 	public bool IsHungry()
 	{
-		return (double)this.currentHunger <= 0.0;
+		return this.currentHunger <= 0f;
 	}
 	public float GetHunger()
 	{
@@ -45,7 +45,7 @@ public class TattletailNeeds : MonoBehaviour
 	}
 	public bool IsBatteryDead()
 	{
-		return (double)this.currentBattery <= 0.0;
+		return this.currentBattery <= 0f;
 	}
 	public float GetBattery()
 	{
@@ -53,7 +53,7 @@ public class TattletailNeeds : MonoBehaviour
 	}
 	public bool IsDirty()
 	{
-		return (double)this.currentDirtiness <= 0.0;
+		return this.currentDirtiness <= 0f;
 	}
 	public float GetDirtiness()
 	{
@@ -70,7 +70,7 @@ public class TattletailNeeds : MonoBehaviour
 		}
 		// The laugh is a mustPlay request, so it is queued if the toy is busy; it only plays when
 		// the need was below half.
-		if (RM.lightsController.AreLightsOn() && playSound && (double)this.currentHunger < 0.5)
+		if (RM.lightsController.AreLightsOn() && playSound && this.currentHunger < 0.5f)
 		{
 			RM.tattletail.RequestTalk("tt_laugh", false, TattletailAnimator.Macro.Talk, null, true);
 		}
@@ -83,7 +83,7 @@ public class TattletailNeeds : MonoBehaviour
 			RM.tattletail.ShutUp();
 			RM.tattletail.GiveBackTalkingPermission();
 		}
-		if (RM.lightsController.AreLightsOn() && playSound && (double)this.currentDirtiness < 0.5)
+		if (RM.lightsController.AreLightsOn() && playSound && this.currentDirtiness < 0.5f)
 		{
 			RM.tattletail.RequestTalk("tt_laugh", false, TattletailAnimator.Macro.Talk, null, true);
 		}
@@ -96,7 +96,7 @@ public class TattletailNeeds : MonoBehaviour
 			RM.tattletail.ShutUp();
 			RM.tattletail.GiveBackTalkingPermission();
 		}
-		if (RM.lightsController.AreLightsOn() && playSound && (double)this.currentBattery < 0.5)
+		if (RM.lightsController.AreLightsOn() && playSound && this.currentBattery < 0.5f)
 		{
 			RM.tattletail.RequestTalk("tt_laugh", false, TattletailAnimator.Macro.Talk, null, true);
 		}
@@ -190,15 +190,15 @@ public class TattletailNeeds : MonoBehaviour
 	}
 	private void UpdateStats()
 	{
-		float num = 1f;
+		float decayMultiplier = 1f;
 		if (RM.lightsController.AreLightsOn())
 		{
-			num = this.lightsOnDecayMultiplier;
+			decayMultiplier = this.lightsOnDecayMultiplier;
 		}
-		if (!this.hungerLocked && (double)this.currentHunger > 0.0)
+		if (!this.hungerLocked && this.currentHunger > 0f)
 		{
-			this.currentHunger -= this.hungerDecreasePerSecond * num * Time.deltaTime;
-			if ((double)this.currentHunger <= 0.0)
+			this.currentHunger -= this.hungerDecreasePerSecond * decayMultiplier * Time.deltaTime;
+			if (this.currentHunger <= 0f)
 			{
 				this.currentHunger = 0f;
 				this.OnHungerMin();
@@ -206,28 +206,28 @@ public class TattletailNeeds : MonoBehaviour
 		}
 		// Boredom reaching zero pulls the next quest forward, and quests lock boredom until they
 		// complete, which refills it.
-		if (!this.boredomLocked && (double)this.currentBoredom > 0.0)
+		if (!this.boredomLocked && this.currentBoredom > 0f)
 		{
-			this.currentBoredom -= this.boredomDecreasePerSecond * num * Time.deltaTime;
-			if ((double)this.currentBoredom <= 0.0)
+			this.currentBoredom -= this.boredomDecreasePerSecond * decayMultiplier * Time.deltaTime;
+			if (this.currentBoredom <= 0f)
 			{
 				this.currentBoredom = 0f;
 				this.OnBoredomMin();
 			}
 		}
-		if (!this.dirtinessLocked && (double)this.currentDirtiness > 0.0)
+		if (!this.dirtinessLocked && this.currentDirtiness > 0f)
 		{
-			this.currentDirtiness -= this.dirtinessDecreasePerSecond * num * Time.deltaTime;
-			if ((double)this.currentDirtiness <= 0.0)
+			this.currentDirtiness -= this.dirtinessDecreasePerSecond * decayMultiplier * Time.deltaTime;
+			if (this.currentDirtiness <= 0f)
 			{
 				this.currentDirtiness = 0f;
 				this.OnDirtinessMin();
 			}
 		}
-		if (!this.batteryLocked && (double)this.currentBattery > 0.0)
+		if (!this.batteryLocked && this.currentBattery > 0f)
 		{
-			this.currentBattery -= this.batteryDecreasePerSecond * num * Time.deltaTime;
-			if ((double)this.currentBattery <= 0.0)
+			this.currentBattery -= this.batteryDecreasePerSecond * decayMultiplier * Time.deltaTime;
+			if (this.currentBattery <= 0f)
 			{
 				this.currentBattery = 0f;
 				this.OnBatteryMin();
