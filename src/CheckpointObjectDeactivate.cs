@@ -20,11 +20,11 @@ public class CheckpointObjectDeactivate : MonoBehaviour {
         // skipped.
         for(int i = 0; i < runInteractableAndKeepActive.Count; i++)
         {
-            GameObject temp = GameObject.Find(runInteractableAndKeepActive[i]);
-            if (temp == null)
+            GameObject namedObject = GameObject.Find(runInteractableAndKeepActive[i]);
+            if (namedObject == null)
                 continue;
 
-            Interactable interactable = temp.GetComponent<Interactable>();
+            Interactable interactable = namedObject.GetComponent<Interactable>();
 
             if (interactable != null)
             {
@@ -57,12 +57,12 @@ public class CheckpointObjectDeactivate : MonoBehaviour {
 
         for (int i = 0; i < triggerObjects.Count; i++)
         {
-            Trigger t = triggerObjects[i].GetComponent<Trigger>();
+            Trigger trigger = triggerObjects[i].GetComponent<Trigger>();
 
             // Passing true runs the trigger's actions as auto complete, which skips sounds, hints
             // and dialogue.
-            if (t != null)
-                t.ManualTrigger(true);
+            if (trigger != null)
+                trigger.ManualTrigger(true);
 
             triggerObjects[i].SetActive(false);
         }

@@ -10,7 +10,7 @@ public class PropSpawner : MonoBehaviour
 	private Material[] eggMats;
 	private const string PATH_TRAP = "Props/Trap";
 	private bool spawned;
-	public PropSpawner.PropType prop;
+	public PropType prop;
 	private void OnValidate()
 	{
 		this.DebugSetupName();
@@ -26,18 +26,18 @@ public class PropSpawner : MonoBehaviour
 	}
 	public void DebugSetupName()
 	{
-		string text = "Prop_";
-		if (this.prop == PropSpawner.PropType.Egg)
+		string debugName = "Prop_";
+		if (this.prop == PropType.Egg)
 		{
 			// Indexes GD.eggs directly, so eggIndex must be within the egg table even in the
 			// editor.
-			text = text + "Egg_" + GD.eggs[this.eggIndex].debugName + "_" + this.eggIndex.ToString() + "_" + GD.GetEggName(this.eggIndex);
+			debugName = debugName + "Egg_" + GD.eggs[this.eggIndex].debugName + "_" + this.eggIndex.ToString() + "_" + GD.GetEggName(this.eggIndex);
 		}
-		else if (this.prop == PropSpawner.PropType.Trap)
+		else if (this.prop == PropType.Trap)
 		{
-			text += "Trap";
+			debugName += "Trap";
 		}
-		base.gameObject.name = text;
+		base.gameObject.name = debugName;
 	}
 	public void Setup()
 	{
@@ -50,29 +50,29 @@ public class PropSpawner : MonoBehaviour
 		};
 		this.SpawnProp(this.prop);
 	}
-	private void SpawnProp(PropSpawner.PropType type)
+	private void SpawnProp(PropType type)
 	{
 		// Collected eggs are not spawned again, and traps spawn nothing here.
-		if (type == PropSpawner.PropType.Egg && !GD.HasCollectedEgg(this.eggIndex))
+		if (type == PropType.Egg && !GD.HasCollectedEgg(this.eggIndex))
 		{
 			Debug.Log("Spawning: " + GD.GetEggName(this.eggIndex));
-			GameObject gameObject = Utils.CreateObjectFromResources("Props/Egg", "prop_Egg", base.transform);
-			gameObject.transform.position = base.transform.position;
-			Renderer componentInChildren = gameObject.GetComponentInChildren<Renderer>();
-			componentInChildren.material = this.eggMats[UnityEngine.Random.Range(0, this.eggMats.Length)];
-			Interactable component = gameObject.GetComponent<Interactable>();
-			component.eggToCollect = this.eggIndex;
-			Vector3 zero = Vector3.zero;
-			zero.y = UnityEngine.Random.Range(0f, 360f);
-			gameObject.transform.localRotation = Quaternion.Euler(zero);
+			GameObject egg = Utils.CreateObjectFromResources(PATH_EGG, "prop_Egg", base.transform);
+			egg.transform.position = base.transform.position;
+			Renderer eggRenderer = egg.GetComponentInChildren<Renderer>();
+			eggRenderer.material = this.eggMats[UnityEngine.Random.Range(0, this.eggMats.Length)];
+			Interactable interactable = egg.GetComponent<Interactable>();
+			interactable.eggToCollect = this.eggIndex;
+			Vector3 angles = Vector3.zero;
+			angles.y = UnityEngine.Random.Range(0f, 360f);
+			egg.transform.localRotation = Quaternion.Euler(angles);
 		}
 	}
 	private void OnDrawGizmos()
 	{
-		if (this.prop == PropSpawner.PropType.Egg)
+		if (this.prop == PropType.Egg)
 		{
 			// The gizmo is raised by EGG_HEIGHT so it sits where an egg would rest.
-			Gizmos.DrawSphere(base.transform.position + 0.08f * Vector3.up, 0.1f);
+			Gizmos.DrawSphere(base.transform.position + EGG_HEIGHT * Vector3.up, 0.1f);
 		}
 	}
 	public enum PropType

@@ -53,15 +53,15 @@ public class QuestBase : MonoBehaviour
 	}
 	public void Trigger()
 	{
-		Interactable component = base.GetComponent<Interactable>();
+		Interactable interactable = base.GetComponent<Interactable>();
 		// Only objects without an Interactable fall back to firing their Trigger, and only when
 		// that trigger is still interactable.
-		if (component == null)
+		if (interactable == null)
 		{
-			Trigger component2 = base.GetComponent<Trigger>();
-			if (component2 != null && component2.GetIsInteractable())
+			Trigger trigger = base.GetComponent<Trigger>();
+			if (trigger != null && trigger.GetIsInteractable())
 			{
-				component2.ManualTrigger(false);
+				trigger.ManualTrigger(false);
 			}
 		}
 	}

@@ -25,12 +25,12 @@ public class QuestFinalJumpscare : QuestBase
 		yield return new WaitForSeconds(0.3f);
 		// Every light in the scene is switched off so that scaryLight, enabled right after, is the
 		// only one left on.
-		foreach (Light light in UnityEngine.Object.FindObjectsOfType<Light>())
+		foreach (Light sceneLight in UnityEngine.Object.FindObjectsOfType<Light>())
 		{
-			light.enabled = false;
+			sceneLight.enabled = false;
 		}
 		this.scaryLight.enabled = true;
-		RM.jumpscare.DoJumpscare(new Action(this.OnJumpscareFinished));
+		RM.jumpscare.DoJumpscare(this.OnJumpscareFinished);
 		yield break;
 	}
 	private void OnJumpscareFinished()

@@ -160,23 +160,23 @@ public class QuestOrder : MonoBehaviour
       return;
     }
 
-    QuestType newIndex = questList[currentQuestIndex].questType;
+    QuestType nextQuestType = questList[currentQuestIndex].questType;
 
     if (questList[currentQuestIndex].activateAllQuestsOfType == false)
     {
       // Picks one random quest of this type; an empty or unregistered type throws here.
-      List<QuestBase> reorderedQuests = availableQuests[newIndex];
+      List<QuestBase> reorderedQuests = availableQuests[nextQuestType];
       MathUtil.ShuffleList(ref reorderedQuests);
-      availableQuests[newIndex] = reorderedQuests; //Not sure if the above actually affects the original list, so set the list we're revolving over to the reordered list just in case.
+      availableQuests[nextQuestType] = reorderedQuests; //Not sure if the above actually affects the original list, so set the list we're revolving over to the reordered list just in case.
       
-      currentQuest = availableQuests[newIndex][0];
-      availableQuests[newIndex].RemoveAt(0);
+      currentQuest = availableQuests[nextQuestType][0];
+      availableQuests[nextQuestType].RemoveAt(0);
     }
     else
     {
       // All quests of the type start together; the first is used for HUD text and checkpoint until
       // one completes.
-      possibleQuests.AddRange(availableQuests[newIndex]);
+      possibleQuests.AddRange(availableQuests[nextQuestType]);
       
       currentQuest = possibleQuests[0];
     }

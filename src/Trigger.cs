@@ -202,8 +202,8 @@ public class Trigger : MonoBehaviour
 
         if (!_isInteractable)
         {
-            BoxCollider collider = GetComponent<BoxCollider>();
-            if (collider == null)
+            BoxCollider boxCollider = GetComponent<BoxCollider>();
+            if (boxCollider == null)
             {
                 Debug.LogError("Trigger " + this.gameObject + " has no box collider!");
                 // Without a box collider Awake stops here, so no actions are collected and
@@ -211,7 +211,7 @@ public class Trigger : MonoBehaviour
                 return;
             }
 
-            collider.isTrigger = true;
+            boxCollider.isTrigger = true;
 
             // Moves to the Trigger layer and hides its renderer so the volume cannot be seen.
             gameObject.layer = LayerMask.NameToLayer("Trigger");
