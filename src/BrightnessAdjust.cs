@@ -90,10 +90,10 @@ public class BrightnessAdjust : MonoBehaviour
 
         // Settings is copied out, edited and assigned back, since editing the copy alone would not
         // reach the profile.
-        ColorGradingModel.Settings s = _profile.colorGrading.settings;
-        s.basic.postExposure = Mathf.Lerp(brightnessRange.x, brightnessRange.y, brightnessSlider.value);
+        ColorGradingModel.Settings settings = _profile.colorGrading.settings;
+        settings.basic.postExposure = Mathf.Lerp(brightnessRange.x, brightnessRange.y, brightnessSlider.value);
 
-        _profile.colorGrading.settings = s;
+        _profile.colorGrading.settings = settings;
     }
 
     public void OnPressConfirm()
@@ -101,9 +101,9 @@ public class BrightnessAdjust : MonoBehaviour
         AudioController.MuteSound(false);
         AudioController.Play("vhs_cam_change", mainCam.transform);
 
-        ColorGradingModel.Settings s = _profile.colorGrading.settings;
+        ColorGradingModel.Settings settings = _profile.colorGrading.settings;
         // Saves the exposure value itself, not the slider position.
-        GD.brightness = s.basic.postExposure;
+        GD.brightness = settings.basic.postExposure;
         GD.SaveBrightness();
 
         List<string> levelToLoad = new List<string>();

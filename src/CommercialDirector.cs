@@ -139,13 +139,13 @@ public class CommercialDirector : MonoBehaviour {
 			// Stops the previous reveal so a quick key press cannot let an older line overwrite
 			// the new one.
 			if(textCoroutine != null)StopCoroutine(textCoroutine);
-			string text = "??";
+			string lineText = "??";
 			if(_textIndex >= textLines.Length){
-				text = customCommercialText;
+				lineText = customCommercialText;
 			}else{
-				text = textLines[_textIndex];
+				lineText = textLines[_textIndex];
 			}
-			textCoroutine = StartCoroutine(TextRoutine(text));
+			textCoroutine = StartCoroutine(TextRoutine(lineText));
 		}
 	}
 

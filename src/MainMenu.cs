@@ -122,10 +122,10 @@ public class MainMenu : MonoBehaviour
             txts[i].text = txts[i].text;
             // readDelay is set to zero for the rebuild so the text shows at once, then put back so
             // later rebuilds keep their delay.
-            float t = txts[i].readDelay;
+            float readDelay = txts[i].readDelay;
             txts[i].readDelay = 0;
             txts[i].Rebuild();
-            txts[i].readDelay = t;
+            txts[i].readDelay = readDelay;
         }
     }
 

@@ -80,12 +80,12 @@ public class MamaManager : MonoBehaviour
     /// <summary>
     /// Only the first set registers; startNode is not used here.
     /// </summary>
-    public void SetPatrolNodes(PatrolNodeSet newNodes, int startNode) {
+    public void SetPatrolNodes(PatrolNodeSet newNodeSet, int startNode) {
         if(currentPatrolNodeSet != null) {
             Debug.LogError("Multiple patrol node sets attempting to register themselves! Please consolidate these.");
             return;
         }
-        currentPatrolNodeSet = newNodes;
+        currentPatrolNodeSet = newNodeSet;
     }
 
     public void CreateMamaSpawner() {
@@ -550,10 +550,10 @@ public class MamaManager : MonoBehaviour
         return chosenNode;
     }
 
-    PatrolNode ChooseSubNode(List<PatrolNode> nodes, bool requireLOS=false) {
-        for(int i = 0; i < nodes.Count; i++) {
-            if(!IsNodeValidForMove(nodes[i], requireLOS)) continue;
-            return nodes[i];
+    PatrolNode ChooseSubNode(List<PatrolNode> candidateNodes, bool requireLOS=false) {
+        for(int i = 0; i < candidateNodes.Count; i++) {
+            if(!IsNodeValidForMove(candidateNodes[i], requireLOS)) continue;
+            return candidateNodes[i];
         }
         return null;
     }

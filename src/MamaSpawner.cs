@@ -38,7 +38,7 @@ public class MamaSpawner : MonoBehaviour
 		DEACTIVATING
 	}
 
-	private MamaSpawner.ActivationState currentActivationState;
+	private ActivationState currentActivationState;
 	private MamaSpawnerInfo spawnerInfo;
 	private float tryActivationTimerMax = 1.0f;
 	private float tryDeactivationTimerMax = 1.0f;

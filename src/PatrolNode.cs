@@ -350,15 +350,15 @@ public class PatrolNode : MonoBehaviour
 		if (DebugMamaVisible()) return;
 
 		// The copy registers itself as the model manager on waking, so the one before is put back.
-		var modelManager = RM.modelManager;
-		var rmObject = (GameObject)Instantiate(Resources.Load("Managers/ModelManager"));
-		debugMama = (GameObject)Instantiate(rmObject.GetComponent<ModelManager>().mamaModel);
+		var previousModelManager = RM.modelManager;
+		var modelManagerObject = (GameObject)Instantiate(Resources.Load("Managers/ModelManager"));
+		debugMama = Instantiate(modelManagerObject.GetComponent<ModelManager>().mamaModel);
 		debugMama.transform.SetParent(transform);
 		debugMama.transform.localPosition = Vector3.zero;
 		debugMama.transform.localRotation = Quaternion.identity;
 		// The manager prefab instance is needed only to reach the model reference.
-		DestroyImmediate(rmObject);
-		RM.modelManager = modelManager;
+		DestroyImmediate(modelManagerObject);
+		RM.modelManager = previousModelManager;
 	}
 
 	public void HideDebugMama()

@@ -21,7 +21,7 @@ public class RandomizeChildren : MonoBehaviour
         for (int i = 0; i < transform.childCount; i++)
         {
             // The int Range excludes the max, so randI is always a valid child index.
-            int randI = Mathf.RoundToInt((float)Random.Range(0, transform.childCount));
+            int randI = Mathf.RoundToInt(Random.Range(0, transform.childCount));
 
             Vector3 cachedP = transform.GetChild(randI).position;
             Quaternion cachedQ = transform.GetChild(randI).rotation;

@@ -8,7 +8,7 @@ public class SpookyPhone : MonoBehaviour
     private float currentRingTimer;
 
     private string phoneSound = "phone_ring_loop";
-    private string standardAnswerSound = "mama_idle";
+    private string standardAnswerSound = AudioID.mama_idle;
     private string specialAnswerSound = "phone_ending";
 
     private float answerTimer = 10f;

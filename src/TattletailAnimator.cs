@@ -398,7 +398,7 @@ public class TattletailAnimator : MonoBehaviour
         float timer = maxTime;
 
         float startingLeftEarRotation = Mathf.DeltaAngle(0f, earLeft.transform.localEulerAngles.z);
-        float startingRightEyelidRotation = Mathf.DeltaAngle(0f, earRight.transform.localEulerAngles.z);
+        float startingRightEarRotation = Mathf.DeltaAngle(0f, earRight.transform.localEulerAngles.z);
         float leftDegreeVariance = Utils.RandomFromRange(earVariance);
         float rightDegreeVariance = Utils.RandomFromRange(earVariance);
 
@@ -411,7 +411,7 @@ public class TattletailAnimator : MonoBehaviour
 
             Vector3 rightRot = earRight.localRotation.eulerAngles;
             // The right ear's target is negated so the two ears rotate as mirror images about z.
-            rightRot.z = Mathf.Lerp(startingRightEyelidRotation, -earRotation + rightDegreeVariance, eyelidCurve.Evaluate(t));
+            rightRot.z = Mathf.Lerp(startingRightEarRotation, -earRotation + rightDegreeVariance, eyelidCurve.Evaluate(t));
             earRight.localRotation = Quaternion.Euler(rightRot);
 
             Vector3 leftRot = earLeft.localRotation.eulerAngles;
