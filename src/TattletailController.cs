@@ -171,7 +171,7 @@ public class TattletailController : MonoBehaviour
 		// While already talking, with no audio controller, no animator, or the toy put away, a
 		// request is dropped unless mustPlay is set, in which case it waits in the queue for
 		// CleanupSound.
-		if (this.isTalking || AudioController.DoesInstanceExist() == null || this.animator == null || !this.tattletail.activeSelf)
+		if (this.isTalking || SingletonMonoBehaviour<AudioController>.DoesInstanceExist() == null || this.animator == null || !this.tattletail.activeSelf)
 		{
 			if (!mustPlay)
 			{
@@ -677,7 +677,7 @@ public class TattletailController : MonoBehaviour
 	{
 		// The shake loop is restarted only when the shake level changes, so it is not replayed
 		// every frame; a level of zero leaves it stopped.
-		if (AudioController.DoesInstanceExist() != null && this._currentShakeAmount != this._lastShakeAmount)
+		if (SingletonMonoBehaviour<AudioController>.DoesInstanceExist() != null && this._currentShakeAmount != this._lastShakeAmount)
 		{
 			AudioController.Stop("tattle_shake");
 			if (this._currentShakeAmount > 0f)
